@@ -1,0 +1,64 @@
+using UnityEngine;
+using UnityEngine.UI;
+using System;
+using Zenject;
+using Big;
+using UniRx;
+
+public class PurchaseSuitcaseGoldManager : MonoBehaviour {
+
+    [Inject]
+    GameService gameService;
+    [Inject]
+    PlayerData playerData;
+    [Inject]
+    GameSettings gameSettings;
+    [Inject]
+    SuitcaseRunner suitcaseRunner;
+    [Inject]
+    UIState uiState;
+    [Inject]
+    NotEnoughGemsRunner GemsRunner;
+    [Inject]
+    Economies economies;
+
+    public Button GoldenSuitcaseButton;
+    public Text GoldenPrice;
+
+    [Inject]
+    void Init() {
+        // Each click yields whether enough gems were held at that moment; the sequential property
+        // keeps repeats, so every click is handled, not only changes.
+        var buy = GoldenSuitcaseButton
+        .OnClickAsObservable().Select(_ => playerData.Gems.Value >= gameSettings.GoldSuitcaseGemCost)
+        .TakeUntilDestroy(this)
+        .ToSequentialReadOnlyReactiveProperty();
+
+        // Runs on every click, even when gems fall short; what then happens is left to
+        // BuyWithGems.
+        buy.Subscribe(_ => {
+            gameService.BuyWithGems(gameSettings.GoldSuitcaseGemCost, "GoldenSuitcaseBought", () => {
+                AudioController.Instance.QueueEvent(new AudioEvent("SuitcaseGoldBought", AUDIOEVENTACTION.Play));
+                suitcaseRunner.StartOpeningBoughtGoldenSequence();
+            }, null);
+        }).AddTo(this);
+
+        buy.Where(c => !c)
+        .Subscribe(_ => {
+            AudioController.Instance.QueueEvent(new AudioEvent("ButtonBasic", AUDIOEVENTACTION.Play));
+            // The shortfall passed on is cost minus gems, which is positive whenever this branch
+            // runs.
+            GemsRunner.NotEnoughGems(gameSettings.GoldSuitcaseGemCost - playerData.Gems.Value);
+        }).AddTo(this);
+
+        GoldenPrice.text = gameSettings.GoldSuitcaseGemCost.ToString();
+
+        // disable the button until the suitcase tutorial step has passed
+        int tutorialStep = economies.PlayerGoals.FindIndex(goal => goal.ID == "Suitcase1");
+        playerData.TutorialStep
+        .Select(step => step > tutorialStep)
+        .DistinctUntilChanged()
+        .SubscribeToInteractable(GoldenSuitcaseButton)
+        .AddTo(this);
+    }
+}
