@@ -12,7 +12,7 @@ public class AndroidQuitButton : MonoBehaviour
         // The quit prompt opens only when neither a menu nor a parent menu is open.
         if (Input.GetKeyUp(KeyCode.Escape) &&
             uiState.MenuOpen.Value == Menu.None &&
-            uiState.ParentMenuOpen.Value == ParentMenu.None)
+            uiState.ParentMenuOpen.Value == Menu.None)
         {
             uiState.MenuOpen.Value = Menu.AndroidQuitPopup;
         }

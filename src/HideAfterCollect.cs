@@ -1,6 +1,7 @@
 using System;
 using UniRx;
 using UnityEngine;
+using Zenject;
 
 public class HideAfterCollect : MonoBehaviour {
 	[Inject] GameService m_gameService;

@@ -129,7 +129,7 @@ public class HudManager : MonoBehaviour
     {
         // Currency purchases show the reward amount. Bundles show the thank-you text of the bundle
         // whose ID matches the product ID.
-        if (item.IAPType == IAPType.Currency)
+        if (item.IAPType == IAPItemType.Gems)
         {
             return Localization.Text(
                 "IapNotification.Completed.Text", item.Reward.Amount.ToString());

@@ -14,8 +14,8 @@ public class IAPBundleButton : MonoBehaviour
 
     [SerializeField] Text m_timerText;
 
-    UniRx.IObservable<int> idExists;
-    UniRx.IObservable<int> idExist_delayed;
+    IObservable<int> idExists;
+    IObservable<int> idExist_delayed;
 
     [Inject]
     protected void Init()

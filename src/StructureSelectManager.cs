@@ -11,6 +11,8 @@ public class StructureSelectManager : LotSpecificManager
 	private UIState uiState;
 	[Inject]
 	private PlayerData playerData;
+	[Inject]
+	private LotInfos lotInfos;
 
 	public Button MenuButton;
 	public Text MaximumLove;

@@ -33,7 +33,7 @@ public class UnlockManager : LotSpecificManager
         gameObject.GetComponent<Button>().OnClickAsObservable().Subscribe(_ =>
         {
             // Reads the cost at click time from the current economy value.
-            cnu.BuyWithGold(economy.Value.structureCost, () => economyRunner.UnlockLot());
+            gameService.BuyWithGold(economy.Value.structureCost, () => economyRunner.UnlockLot());
         }).AddTo(this);
     }
 

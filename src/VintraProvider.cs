@@ -103,7 +103,7 @@ public class VintraProvider : AdProvider
         return Observable.Create<AdService.V2PShowResult>(subscriber => {
             // The first solution or cancel decides the result: Success is Viewed, any other
             // solution is Failed, and a cancel is Skipped.
-            var subscription = solutions.Select(s => s == VPCHALLENGE.Success ? AdService.V2PShowResult.Viewed : AdService.V2PShowResult.Failed).Merge(
+            var subscription = solutions.Select(s => s == VPCHALLENGE.Success ? AdService.V2PShowResult.Finished : AdService.V2PShowResult.Failed).Merge(
                 cancels.Select(_ => AdService.V2PShowResult.Skipped)
             ).Take(1).Subscribe(res => {
                 subscriber.OnNext(res);

@@ -1,0 +1,6 @@
+public enum ActiveElementType
+{
+    Moose,
+    Police,
+    UFO
+}

@@ -1,0 +1,4 @@
+public class AdResult {
+	public AdNetwork network;
+	public AdService.V2PShowResult result;
+}

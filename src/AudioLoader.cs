@@ -1,0 +1,6 @@
+using System;
+using UnityEngine;
+
+public interface AudioLoader {
+	IObservable<AudioClip> Load(string name);
+}

@@ -1,0 +1,5 @@
+public enum BuildingRarity {
+	Common,
+	Rare,
+	Legendary
+}

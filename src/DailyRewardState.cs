@@ -1,0 +1,6 @@
+public enum DailyRewardState
+{
+    Active,
+    NotCollected,
+    Collected
+}

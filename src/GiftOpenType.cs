@@ -1,0 +1,5 @@
+public enum GiftOpenType
+{
+	Single,
+	OpenAll
+}

@@ -1,0 +1,6 @@
+public enum GiftSendType
+{
+	Single,
+	SendToAll,
+	ReciprocatedFromOpenAll
+}

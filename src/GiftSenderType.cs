@@ -1,0 +1,5 @@
+public enum GiftSenderType
+{
+	FBFriend,
+	Dev
+}

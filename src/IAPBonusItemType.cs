@@ -1,0 +1,7 @@
+/// <summary>
+/// Column 8 of iap.tsv.
+/// </summary>
+public enum IAPBonusItemType
+{
+	None
+}

@@ -1,0 +1,3 @@
+public interface ICardManager {
+	void Init(BuildingState state, LotState lotState);
+}

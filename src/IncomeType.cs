@@ -1,0 +1,8 @@
+public enum IncomeType {
+	IAP,
+	GIFT,
+	SUITCASE,
+	DAILY,
+	GAMEPLAY,
+	TUTORIAL
+}

@@ -1,0 +1,8 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class NamedClip {
+	public string name;
+	public AudioClip clip;
+}

@@ -1,0 +1,21 @@
+public enum RewardType {
+	addToGems,
+	addToKeys,
+	multiplyCoins,
+	multiplyCoinRate,
+	multiplyLove,
+	multiplyGlobal,
+	addToSuitcases,
+	addToSilverSuitcases,
+	addToGoldenSuitcases,
+	addToDiamondSuitcases,
+	addToExp,
+	addToHours,
+	addToDays,
+	openBlueprintToGold,
+	openAllDailyRewards,
+	UniqueBlueprintLegendary,
+	deliveriesMultiplier,
+	suitcaseFromAdChanceTo,
+	addToCarnivalRewards
+}

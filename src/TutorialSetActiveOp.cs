@@ -1,0 +1,6 @@
+public enum TutorialSetActiveOp
+{
+    Equals,
+    GreaterOrEq,
+    Greater
+}

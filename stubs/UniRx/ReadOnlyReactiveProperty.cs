@@ -1,0 +1,50 @@
+// Stand-in for UniRx's ReadOnlyReactiveProperty<T> (Rx operators handed to System.Reactive)
+using System;
+using System.Collections.Generic;
+
+namespace UniRx
+{
+	// Subscribes to its source at once. Emits its value (if it has one) to each new subscriber, then what
+	// the source sends (equal values dropped unless sequential); passes on the source's end.
+	public class ReadOnlyReactiveProperty<T> : IReadOnlyReactiveProperty<T>
+	{
+		T value;
+		bool hasValue;
+		readonly bool distinct;
+		readonly Subject<T> subject = new Subject<T>();
+
+		public ReadOnlyReactiveProperty(IObservable<T> source, bool distinctUntilChanged = true)
+		{
+			distinct = distinctUntilChanged;
+			source.Subscribe(Set, subject.OnError, subject.OnCompleted);
+		}
+
+		public ReadOnlyReactiveProperty(IObservable<T> source, T initialValue, bool distinctUntilChanged = true)
+		{
+			value = initialValue;
+			hasValue = true;
+			distinct = distinctUntilChanged;
+			source.Subscribe(Set, subject.OnError, subject.OnCompleted);
+		}
+
+		void Set(T x)
+		{
+			if (distinct && hasValue && EqualityComparer<T>.Default.Equals(value, x)) return;
+			value = x;
+			hasValue = true;
+			subject.OnNext(x);
+		}
+
+		public T Value { get { return value; } }
+
+		public bool HasValue { get { return hasValue; } }
+
+		public IDisposable Subscribe(IObserver<T> observer)
+		{
+			if (hasValue) observer.OnNext(value);
+			return subject.Subscribe(observer);
+		}
+
+		public override string ToString() { return value == null ? "(null)" : value.ToString(); }
+	}
+}

@@ -1,0 +1,14 @@
+// Stand-in for UniRx's Tuple<T1, T2> (Rx operators handed to System.Reactive); no non-generic Tuple, so System.Tuple.Create stays unambiguous
+using System;
+
+namespace UniRx
+{
+	[Serializable]
+	public struct Tuple<T1, T2>
+	{
+		public Tuple(T1 item1, T2 item2) { Item1 = item1; Item2 = item2; }
+
+		public T1 Item1 { get; }
+		public T2 Item2 { get; }
+	}
+}
