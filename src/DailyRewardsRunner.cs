@@ -17,7 +17,7 @@ public class DailyRewardsRunner
     [Inject] ServerTimeService serverTime;
     [Inject] RewardService rewardService;
     [Inject] VisualRewardRunner visualRewards;
-    [Inject] IAPService iaps;
+    [Inject] IAPService iaps; // resolved first so that IAPService.Items is parsed
     [Inject(Id = "Root")] GameObject root;
 
     // Days collected in the current cycle, so also the index of the next day to collect.

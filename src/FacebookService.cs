@@ -65,25 +65,23 @@ public class FacebookService
 	}
 
 	/// <summary>
-	/// Friends become FBPlayers (kept in the save with their gift stamps); those who play are the
-	/// city's population, each adding FriendProfitBonus to the profit multiplier.
+	/// Friends who play (the only ones the Graph lists) become FBPlayers, kept in the save with
+	/// their gift stamps, and the city's population; each adds FriendProfitBonus to profit.
 	/// </summary>
 	void FetchFriends()
 	{
-		FB.API("/me/friends?fields=id,name,installed", HttpMethod.GET, result => {
+		FB.API("/me/friends?fields=id,name", HttpMethod.GET, result => {
 			if (!string.IsNullOrEmpty(result.Error)) return;
 			bool added = false;
 			foreach (Dictionary<string, object> friend in (List<object>)result.ResultDictionary["data"])
 			{
 				var id = (string)friend["id"];
-				bool playing = friend.ContainsKey("installed") && (bool)friend["installed"];
 				if (!player.FBPlayers.ContainsKey(id))
 				{
-					player.FBPlayers[id] = new FBPlayer(id, (string)friend["name"]);
+					player.FBPlayers[id] = new FBPlayer(id, (string)friend["name"], true);
 					added = true;
 				}
-				player.FBPlayers[id].Playing = playing;
-				if (playing && !FriendsInTheCity.Contains(id))
+				if (!FriendsInTheCity.Contains(id))
 				{
 					FriendsInTheCity.Add(id);
 					LoadPicture(id);

@@ -28,7 +28,6 @@ public class SaveLoad {
 	/// </summary>
 	public void SaveWithPreadjustedTime(BaseData data, string reason) {
 		data.LastSavedBy = reason;
-		Directory.CreateDirectory(Application.persistentDataPath);
 		File.WriteAllText(SavePath, encryptor.Encrypt(BaseDataToJSON(data).ToString()));
 	}
 
@@ -71,7 +70,6 @@ public class SaveLoad {
 	}
 
 	public static void SaveTextureAsPNG(string fileName, Texture2D texture) {
-		Directory.CreateDirectory(Application.persistentDataPath);
 		File.WriteAllBytes(Path.Combine(Application.persistentDataPath, fileName), texture.EncodeToPNG());
 	}
 }

@@ -60,7 +60,10 @@ namespace UniRx.Triggers
 
 		internal static ObservableDestroyTrigger Of(GameObject gameObject) { return ObservableTriggerExtensions.Trigger<ObservableDestroyTrigger>(gameObject); }
 
-		internal IObservable<Unit> OnDestroyAsObservable() { return destroyed ? Observable.Return(Unit.Default) : ObservableTriggerExtensions.Stream<Unit>(this); }
+		internal IObservable<Unit> OnDestroyAsObservable()
+		{
+			return Observable.Defer(() => destroyed ? Observable.Return(Unit.Default) : ObservableTriggerExtensions.Stream<Unit>(this));
+		}
 
 		internal void Add(IDisposable disposable)
 		{
