@@ -11,6 +11,7 @@ public static class MainScene {
 
 	public static void Register() {
 		SceneManager.Register("Main", () => {
+			new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
 			var root = new GameObject("Root");
 			var installer = root.AddComponent<GameInstaller>();
 			installer.PlusTexts = new GameObject("PlusTexts").AddComponent<PoolManager>();

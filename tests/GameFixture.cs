@@ -1,0 +1,85 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Facebook.Unity;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.SceneManagement;
+using Xunit;
+using Zenject;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Loads the scene "Main" as the start does, with its save in a folder of its own; a logged exception fails the test.
+/// </summary>
+public class GameFixture : IDisposable {
+	public readonly string DataPath;
+	public DiContainer Container;
+	public readonly List<string> Exceptions = new List<string>();
+
+	public GameFixture(string dataPath = null) {
+		PlayerLoop.Reset();
+		FakeStore.Reset();
+		FB.Reset();
+		DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "program-test-" + Guid.NewGuid().ToString("N"));
+		Application.persistentDataPath = DataPath;
+		Application.logMessageReceived += OnLog;
+		MainScene.Register();
+		SceneManager.LoadScene("Main");
+		Container = MainScene.Context.Container;
+		Frames(1);
+	}
+
+	void OnLog(string condition, string stackTrace, LogType type) {
+		if (type == LogType.Exception) Exceptions.Add(condition + "\n" + stackTrace);
+	}
+
+	public T Get<T>() {
+		return Container.Resolve<T>();
+	}
+
+	public void Frames(int count) {
+		PlayerLoop.RunFrames(count);
+	}
+
+	public void Seconds(float seconds) {
+		PlayerLoop.RunFrames((int)Math.Ceiling(seconds * 60) + 1);
+	}
+
+	/// <summary>Moves the game's clock (TimeService) forward.</summary>
+	public void Skip(TimeSpan time) {
+		Get<TimeService>().Offset += time.Ticks;
+	}
+
+	/// <summary>
+	/// The scene's part for a screen: an inactive object with the component, its fields set, injected, then activated.
+	/// </summary>
+	public T Screen<T>(Action<T> setup = null) where T : MonoBehaviour {
+		var go = new GameObject(typeof(T).Name);
+		go.SetActive(false);
+		var screen = go.AddComponent<T>();
+		if (setup != null) setup(screen);
+		Container.InjectGameObject(go);
+		go.SetActive(true);
+		return screen;
+	}
+
+	public static T UI<T>(string name = null) where T : Component {
+		return new GameObject(name ?? typeof(T).Name).AddComponent<T>();
+	}
+
+	/// <summary>Quits as the start does (pause, quit, which saves) and loads the scene again from the save.</summary>
+	public GameFixture Restart() {
+		PlayerLoop.Pause(true);
+		PlayerLoop.Quit();
+		Application.logMessageReceived -= OnLog;
+		return new GameFixture(DataPath);
+	}
+
+	public void Dispose() {
+		Application.logMessageReceived -= OnLog;
+		PlayerLoop.Reset();
+		Assert.True(Exceptions.Count == 0, string.Join("\n", Exceptions));
+	}
+}
