@@ -93,6 +93,7 @@ public class CarnivalManager : MonoBehaviour
 
         carnivalReadyToBegin
             .SubscribeToInteractable(CarnivalEntry);
+        CarnivalEntry.OnClickAsObservable().Subscribe(_ => carnivalRunner.StartCarnival()).AddTo(this);
 
         // Shown only when the carnival is neither available nor running; while it runs, both this
         // and the ready state are hidden.

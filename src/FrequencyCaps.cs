@@ -170,8 +170,6 @@ public class FrequencyCaps {
     public IObservable<bool> placementEnabledByCapping(AdPlacement placement) {
         var passedTodayChanges = placementsForCapping.Select(
             l => l.Where(p => p == placement)
-        ).Where(
-            l => l.Count() > 0
         );
 
         var caps = RangeChanges.Select(t => CurrentCap(t, placement));

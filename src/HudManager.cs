@@ -87,6 +87,7 @@ public class HudManager : MonoBehaviour
         iaps.PurchaseInProgress.Where(inprogress => !inprogress).Subscribe(_ => CloseBlockingPopUp()).AddTo(this);
 
         // Every failed or skipped ad opens a menu chosen by failedAdToMenu.
+        ads.AdsFailed.Subscribe(uiState.FailedAds.OnNext).AddTo(this);
         Observable.Select<AdWatched, Menu>(
             uiState.FailedAds, f => failedAdToMenu(f))
             .Subscribe(menu => uiState.MenuOpen.Value = menu).AddTo(this);

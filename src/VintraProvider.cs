@@ -101,7 +101,7 @@ public class VintraProvider : AdProvider
     public IObservable<AdService.V2PShowResult> Show(AdPlacement placement)
     {
         return Observable.Create<AdService.V2PShowResult>(subscriber => {
-            // The first solution or cancel decides the result: Success is Viewed, any other
+            // The first solution or cancel decides the result: Success is Finished, any other
             // solution is Failed, and a cancel is Skipped.
             var subscription = solutions.Select(s => s == VPCHALLENGE.Success ? AdService.V2PShowResult.Finished : AdService.V2PShowResult.Failed).Merge(
                 cancels.Select(_ => AdService.V2PShowResult.Skipped)

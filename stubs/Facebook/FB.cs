@@ -1,6 +1,6 @@
 // Stand-in for the Facebook Unity SDK (Facebook.Unity.FB): a local test user logs in and out; Graph calls answer from
 // StubsData/facebook.json (user, friends, incoming app requests; me/friends lists the friends who play, "installed"); app requests the game sends are kept in memory.
-// Callbacks run at once on the caller's (frame loop) thread.
+// Callbacks run at once on the caller's (frame loop) thread; GetAppLink answers at the next frame, as the native call does.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -194,7 +194,7 @@ namespace Facebook.Unity
 			var r = FBResult.Ok(AppLinkUrl == null ? new Dictionary<string, object>() : new Dictionary<string, object> { { "url", AppLinkUrl } });
 			r.Url = AppLinkUrl;
 			Debug.Log("[FB] GetAppLink -> " + (AppLinkUrl ?? "none"));
-			callback(r);
+			StandInFrames.Next(() => callback(r));
 		}
 
 		static bool TakeCancel()

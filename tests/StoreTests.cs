@@ -1,0 +1,294 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UniRx;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.UI;
+using Xunit;
+
+public class StoreTests {
+	const string Bundle1 = "com.selnevan.city.bundle1", Bundle2 = "com.selnevan.city.bundle2";
+
+	// The scene's part: serialized private fields of a screen.
+	static void Set(object o, string field, object value) {
+		o.GetType().GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValue(o, value);
+	}
+
+	static HudManager Hud(GameFixture game) {
+		return game.Screen<HudManager>(h => {
+			foreach (var counter in new[] { "CoinText", "GemText" }) {
+				var rolling = GameFixture.UI<RollingTextManager>();
+				rolling.Target = GameFixture.UI<Text>();
+				Set(h, counter, rolling);
+			}
+		});
+	}
+
+	static AdProvider Provider(GameFixture game, AdNetwork network) {
+		return game.Container.ResolveAll<AdProvider>().First(p => p.GetId() == network);
+	}
+
+	static GameObject OfferItem() {
+		var item = new GameObject("Offer");
+		var amount = GameFixture.UI<Text>("Amount");
+		amount.transform.SetParent(item.transform);
+		Set(item.AddComponent<IAPBundleResourceManager>(), "m_amount", amount);
+		return item;
+	}
+
+	static string Amount(GameObject area) {
+		return area.transform.GetChild(0).GetComponentInChildren<Text>().text;
+	}
+
+	[Fact]
+	public void AWatchedAdIsRecordedAndASkippedOneOpensItsPopup() {
+		using (var game = new GameFixture()) {
+			var ads = game.Get<AdService>();
+			var player = game.Get<PlayerData>();
+			var ui = game.Get<UIState>();
+			Hud(game);
+			game.Seconds(5);
+			Assert.True(ads.AdReady.Value);
+			ads.ShowAd(AdPlacement.taxbreak);
+			game.Seconds(0.5f);
+			var watched = Assert.Single(player.AdsWatched);
+			Assert.Equal(AdPlacement.taxbreak, watched.placement);
+			Assert.Equal(1, player.AdsInSession);
+
+			ads.ForcedProviders.Value = new List<AdProvider> { Provider(game, AdNetwork.Vintra) };
+			game.Seconds(0.5f);
+			VisualPlay.Challenges.Instance.CancelNextChallenge = true;
+			ads.ShowAd(AdPlacement.dailydouble);
+			game.Seconds(0.5f);
+			Assert.Equal(AdService.V2PShowResult.Skipped, ads.AdResults.Value.result);
+			Assert.Equal(Menu.AdSkipped, ui.MenuOpen.Value);
+			Assert.Single(player.AdsWatched);
+		}
+	}
+
+	[Fact]
+	public void AdsFallBackToTheNextNetworkAndFailWhenNoneHasOne() {
+		using (var game = new GameFixture()) {
+			var ads = game.Get<AdService>();
+			var vungle = Provider(game, AdNetwork.Vungle); // never has an ad in this build
+			ads.ForcedProviders.Value = new List<AdProvider> { vungle, Provider(game, AdNetwork.ChartBoost) };
+			game.Seconds(4.5f);
+			ads.ShowAd(AdPlacement.taxbreak);
+			game.Seconds(0.5f);
+			Assert.Equal(AdNetwork.ChartBoost, ads.AdResults.Value.network);
+			Assert.Equal(AdService.V2PShowResult.Finished, ads.AdResults.Value.result);
+
+			ads.ForcedProviders.Value = new List<AdProvider> { vungle };
+			ads.ShowAd(AdPlacement.taxbreak);
+			game.Seconds(0.5f);
+			Assert.Equal(AdNetwork.None, ads.AdResults.Value.network);
+			Assert.Equal(AdService.V2PShowResult.Failed, ads.AdResults.Value.result);
+			Assert.Single(game.Get<PlayerData>().AdsWatched);
+		}
+	}
+
+	[Fact]
+	public void FrequencyCapsKeepACooldownAndADailyCapPerPlacement() {
+		using (var game = new GameFixture()) {
+			var player = game.Get<PlayerData>();
+			var time = game.Get<TimeService>();
+			var now = time.NowTicks();
+			// On to tomorrow noon: the ads below fall on one day, and over an hour played selects the 60-minute row
+			// (cooldown 1 min, caps 30 / 15).
+			game.Skip(TimeSpan.FromTicks(new DateTime(now).Date.AddHours(36).Ticks - now));
+			now = time.NowTicks();
+			bool tax = false, daily = false;
+			var caps = game.Get<FrequencyCaps>();
+			caps.placementEnabledByCapping(AdPlacement.taxbreak).Subscribe(v => tax = v);
+			caps.placementEnabledByCapping(AdPlacement.dailydouble).Subscribe(v => daily = v);
+			Action<AdPlacement, long, int> watch = (placement, at, count) => {
+				for (var i = 0; i < count; i++) player.AdsWatched.Add(new AdWatchedAt { placement = placement, time = at });
+				game.Frames(2);
+			};
+			watch(AdPlacement.dailydouble, now - TimeSpan.TicksPerHour, 14);
+			Assert.True(daily);
+			watch(AdPlacement.dailydouble, now - TimeSpan.TicksPerHour, 1);
+			Assert.False(daily);
+			Assert.True(tax);
+			watch(AdPlacement.taxbreak, now - TimeSpan.FromSeconds(30).Ticks, 1);
+			Assert.False(tax);
+			PlayerLoop.RunFrames(31, 1f);
+			Assert.True(tax);
+			// A day later the count starts over.
+			game.Skip(TimeSpan.FromDays(1));
+			watch(AdPlacement.taxbreak, time.NowTicks(), 1);
+			Assert.True(daily);
+		}
+	}
+
+	[Fact]
+	public void BuyingTheBundleOfferGrantsItsRewards() {
+		using (var game = new GameFixture()) {
+			var player = game.Get<PlayerData>();
+			player.IAPBundleTimeStamp.Value = game.Get<TimeService>().NowTicks() + TimeSpan.TicksPerHour;
+			player.NextIAPBundleID.Value = Bundle2;
+			var owned = game.Screen<IAPBundleSetActive>(s => { Set(s, "m_bundleID", Bundle2); Set(s, "m_setActive", false); });
+			var areas = new[] { "m_mainOffer", "m_extraOffers", "m_bonusOffers", "m_oldPrice" }.ToDictionary(n => n, n => new GameObject(n));
+			var texts = new[] { "m_timer", "m_cost", "m_bundleName", "m_bundleDesc", "m_bundleSave" }.ToDictionary(n => n, n => GameFixture.UI<Text>(n));
+			var screen = game.Screen<IAPBundleManager>(m => {
+				foreach (var field in areas) Set(m, field.Key, field.Value);
+				foreach (var field in texts) Set(m, field.Key, field.Value);
+				Set(m, "m_prefabDeliveries", OfferItem());
+				Set(m, "m_prefabExtraGem", OfferItem());
+				Set(m, "m_prefabExtraRainbow", new GameObject("Rainbow"));
+			});
+			game.Frames(2);
+			Assert.Equal("Bigger tax breaks for good", texts["m_bundleDesc"].text);
+			Assert.Equal("$0.99", texts["m_cost"].text);
+			Assert.Equal("2", Amount(areas["m_mainOffer"]));
+			Assert.Equal("50", Amount(areas["m_extraOffers"]));
+			Assert.Equal(1, areas["m_bonusOffers"].transform.childCount);
+			Assert.True(owned.gameObject.activeSelf);
+			var gems = player.Gems.Value;
+			FakeStore.MarkNextPurchasePaid(Bundle2);
+			screen.OnBuy();
+			game.Frames(2);
+			Assert.Equal(gems + 50, player.Gems.Value);
+			Assert.Contains(Bundle2, player.PurchasedIAPBundleIDs);
+			Assert.False(owned.gameObject.activeSelf);
+			Assert.True(string.IsNullOrEmpty(player.NextIAPBundleID.Value));
+			Assert.Equal(Menu.GemPurchaseThankYouPopup, game.Get<UIState>().MenuOpen.Value);
+		}
+	}
+
+	[Fact]
+	public void AnUnpaidPurchaseEndsNotCompleted() {
+		using (var game = new GameFixture()) {
+			var iaps = game.Get<IAPService>();
+			var player = game.Get<PlayerData>();
+			game.Frames(2);
+			IAPNotCompleted failed = null;
+			iaps.IAPNotCompleted.Subscribe(f => failed = f);
+			var pack = IAPService.Items["com.selnevan.city.gems1"];
+			var gems = player.Gems.Value;
+			iaps.BuyIAP(pack, "shop");
+			Assert.True(iaps.PurchaseInProgress.Value);
+			game.Frames(2);
+			Assert.Equal("Failed", failed.Status);
+			Assert.False(iaps.PurchaseInProgress.Value);
+			Assert.Equal(gems, player.Gems.Value);
+
+			FakeStore.MarkNextPurchasePaid(pack.ProductID);
+			iaps.BuyIAP(pack, "shop");
+			game.Frames(2);
+			Assert.Equal(gems + 100, player.Gems.Value);
+			Assert.False(iaps.PurchaseInProgress.Value);
+		}
+	}
+
+	[Fact]
+	public void ABundleOfferStartsAfterTheTutorialWithItsButtonAndPopup() {
+		using (var game = new GameFixture()) {
+			var player = game.Get<PlayerData>();
+			var timer = GameFixture.UI<Text>();
+			var button = game.Screen<IAPBundleButton>(b => Set(b, "m_timerText", timer));
+			game.Seconds(2.5f);
+			Assert.False(button.gameObject.activeSelf);
+			player.TutorialStep.Value = game.Get<Economies>().PlayerGoals.FindIndex(g => g.ID == "LoveUpgrade1") + 1;
+			Assert.Equal(Bundle1, player.NextIAPBundleID.Value);
+			game.Seconds(1.5f);
+			Assert.False(button.gameObject.activeSelf);
+			game.Skip(TimeSpan.FromSeconds(125));
+			game.Seconds(1);
+			Assert.True(button.gameObject.activeSelf);
+			Assert.Equal("7m 54s ", timer.text);
+			Assert.Equal(Menu.BundlePopup, game.Get<UIState>().MenuOpen.Value);
+			Assert.True(player.IAPBundleHasBeenShown.Value);
+		}
+	}
+
+	[Fact]
+	public void AnUnboughtOfferExpiresAndTheNextComesLater() {
+		using (var game = new GameFixture()) {
+			var player = game.Get<PlayerData>();
+			game.Seconds(1.5f);
+			player.TutorialStep.Value = game.Get<Economies>().PlayerGoals.FindIndex(g => g.ID == "LoveUpgrade1") + 1;
+			game.Skip(TimeSpan.FromSeconds(590));
+			game.Seconds(1.1f);
+			Assert.Equal(Bundle1, player.NextIAPBundleID.Value);
+			game.Skip(TimeSpan.FromSeconds(11));
+			game.Seconds(1.1f);
+			Assert.True(string.IsNullOrEmpty(player.NextIAPBundleID.Value));
+			Assert.False(player.LastIAPBundlePurchased.Value);
+			player.BuildingsErected.Value = 3;
+			Assert.True(string.IsNullOrEmpty(player.NextIAPBundleID.Value));
+			player.BuildingsErected.Value = 5;
+			Assert.Equal(Bundle1, player.NextIAPBundleID.Value);
+			Assert.True(player.IAPBundleTimeStamp.Value > game.Get<TimeService>().NowTicks() + TimeSpan.FromSeconds(590).Ticks);
+		}
+	}
+
+	[Fact]
+	public void CrossPromotionOpensTheSisterAppOrItsMenuAndLinks() {
+		using (var game = new GameFixture()) {
+			var actions = new List<XPromoAction>();
+			XPromoPlugin.Installed.Clear();
+			using (XPromoPlugin.XPromoActions.Subscribe(actions.Add)) {
+				var button = game.Screen<XPromoButton>(b => Set(b, "m_xpromoApp", "BA"));
+				var first = game.Screen<XPromoActiveForApp>(a => a.MyApp = "FA");
+				var next = game.Screen<XPromoActiveForApp>(a => a.MyApp = "BA");
+				game.Frames(2);
+				Assert.True(first.gameObject.activeSelf);
+				button.OnButton();
+				Assert.Equal(Menu.CrossPromo, game.Get<UIState>().MenuOpen.Value);
+				Assert.Empty(actions);
+
+				XPromoPlugin.Installed.Add("BA");
+				PlayerLoop.Pause(true);
+				PlayerLoop.Pause(false);
+				button.OnButton();
+				game.Frames(1);
+				Assert.Equal("OpenApp BA", actions[0].Action + " " + actions[0].App);
+				Assert.False(first.gameObject.activeSelf);
+				Assert.True(next.gameObject.activeSelf);
+
+				game.Screen<URLLauncher>().OpenLink("https://example.com/city");
+				game.Screen<XPromoManager>().GotoFBPage();
+				Assert.Equal("https://example.com/city", actions[1].Url);
+				Assert.Equal("OpenStore FB", actions[2].Action + " " + actions[2].App);
+			}
+			XPromoPlugin.Installed.Clear();
+		}
+	}
+
+	[Fact]
+	public void ARemoteBundleIsFetchedCheckedAndCached() {
+		var folder = Path.Combine(Path.GetTempPath(), "program-bundles-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(Path.Combine(folder, "1.0", "Android"));
+		File.WriteAllText(Path.Combine(folder, "1.0", "Android", "city_ui"), "Banner\nLogo\n");
+		var server = new CloudSaveServer(0, folder);
+		server.Start();
+		var platform = Application.platform;
+		Application.platform = RuntimePlatform.Android;
+		try {
+			using (var game = new GameFixture()) {
+				Func<string, int, RemoteBundle> fetch = (asset, version) => new RemoteBundle(new RemoteBundleData {
+					baseUrl = server.Url, bundleName = "city_ui", version = version, requiredAssets = new[] { asset } });
+				var good = fetch("Logo", 1);
+				var wrong = fetch("Skyline", 2);
+				for (var i = 0; i < 300 && (!good.IsAvailable.HasValue || server.RequestLog.Count < 2); i++) PlayerLoop.RunRealTime(0.02);
+				PlayerLoop.RunRealTime(0.2);
+				Assert.True(good.IsAvailable.Value);
+				Assert.True(good.bundle.Contains("Banner"));
+				Assert.False(wrong.IsAvailable.HasValue);
+				Assert.Null(wrong.bundle);
+
+				var again = fetch("Logo", 1);
+				game.Frames(1);
+				Assert.True(again.IsAvailable.Value);
+				Assert.Equal(2, server.RequestLog.Count);
+			}
+		} finally {
+			Application.platform = platform;
+			server.Stop();
+		}
+	}
+}
