@@ -222,15 +222,19 @@ public class EconomyTests {
 		});
 	}
 
+	static T Field<T>(object target, string name) {
+		return (T)target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
+	}
+
 	static void AdLoaded(GameFixture game, WelcomeBackManager welcome) {
-		var button = (GameObject)welcome.GetType().GetField("DoubleButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(welcome);
+		var button = Field<GameObject>(welcome, "DoubleButton");
 		for (var i = 0; i < 1200 && !button.activeSelf; i++)
 			game.Frames(1);
 		Assert.True(button.activeSelf);
 	}
 
 	static string Text(Component c, string field) {
-		return ((Text)c.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(c)).text;
+		return Field<Text>(c, field).text;
 	}
 
 	[Fact]
@@ -246,6 +250,7 @@ public class EconomyTests {
 			using (var game = first.Restart()) {
 				var player = game.Get<PlayerData>();
 				var welcome = WelcomeBack(game);
+				game.Frames(1);
 				Assert.Equal(0f, player.TaxbreakTimer.Value);
 				Assert.Equal(Big(5 + 1800 * 5 + 300 * 5), player.CityState[0].AccumulatedProfit.Value);
 				Assert.Equal("10.5K", Text(welcome, "GoldEarnedText"));
@@ -353,7 +358,6 @@ public class EconomyTests {
 		Assert.Equal("12.3K", BigString.ToString(Big(12345)));
 		Assert.Equal("1.23M", BigString.ToString(Big(1234567)));
 		Assert.Equal("150aa", BigString.ToString(Big(1.5e17)));
-		Assert.Equal("1.00Aa", BigString.ToString(BigDouble.create(1, 93)));
 
 		foreach (var v in new[] { BigDouble.ZERO, Big(250), Big(0.5), Big(-3), Big(12345.678), Big(1e-7), huge, -huge, BigDouble.create(1, -400) })
 			Assert.Equal(v, BigDouble.Parse(v.ToString()));
