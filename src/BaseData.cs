@@ -6,12 +6,10 @@ using UniRx;
 /// (ticks), settings and the ad history.
 /// </summary>
 public class BaseData {
-	public const long CURRENT_SAVE_FILE_VERSION = 5;
-
 	public string originatorId = Guid.NewGuid().ToString();
 	public string playerId = Guid.NewGuid().ToString();
 	public string DeviceName = Environment.MachineName;
-	public long SaveFileVersion = CURRENT_SAVE_FILE_VERSION;
+	public long SaveFileVersion = 5;
 	public long LastSaved;
 	public string LastSavedBy = string.Empty;
 	public long InstallTime;

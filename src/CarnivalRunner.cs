@@ -71,7 +71,7 @@ public class CarnivalRunner
         CarnivalEventOn.Value = true;
 
         var ended = CarnivalEventOn.Where(on => !on);
-        Observable.Merge(game.EconomyRunners.Values.Select(r => (IObservable<BigDouble>)r.MoneyCollects))
+        game.EconomyRunners.Values.Select(r => r.MoneyCollects).Merge()
             .TakeUntil(ended)
             .Subscribe(Tap)
             .AddTo(root);

@@ -4,10 +4,7 @@ using Big;
 using Zenject;
 
 /// <summary>
-/// The game's tables, loaded once from Resources: buildings (id, category, economyID, rarity),
-/// building_spots (spot, building id), building_economies, milestones (economyID, construction or
-/// power, level, booster, power requirement), active_element_chances (element, reward, weight) and
-/// the tables of the other parsers.
+/// The game's tables, loaded once from Resources.
 /// </summary>
 public class Economies {
 	[Inject] DiContainer container;

@@ -24,7 +24,7 @@ public class GameInstaller : MonoInstaller {
 		Container.Bind<BuildingStateLoader>().AsSingle();
 		Container.Bind<SaveLoad>().AsSingle();
 		Container.Bind(typeof(PlayerData), typeof(BaseData)).FromMethod(c => (PlayerData)c.Resolve<SaveLoad>().Load()).AsSingle();
-		Container.Bind<MainSaver>().FromInstance(gameObject.AddComponent<MainSaver>());
+		Container.BindInstance(gameObject.AddComponent<MainSaver>());
 
 		Container.Bind(typeof(TimeService), typeof(UnbiasedTimeService)).To<UnbiasedTimeService>().AsSingle();
 		Container.Bind<ServerTimeService>().AsSingle();

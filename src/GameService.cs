@@ -7,19 +7,20 @@ using Zenject;
 
 /// <summary>
 /// The player's wallet and city: a LotEconomyRunner per lot, the currencies with their purchases,
-/// and the watched-ad history that the frequency caps read.
+/// the watched-ad history that the frequency caps read and the count of in-app purchases.
 /// </summary>
 public class GameService {
 	[Inject] public PlayerData Player;
 	[Inject] public GameSettings settings;
 	[Inject] LotEconomyRunner.Factory runnerFactory;
 	[Inject] AdService ads;
+	[Inject] IAPService iaps;
 	[Inject] TimeService timeService;
 	[Inject(Id = "Root")] UnityEngine.GameObject root;
 
 	public Dictionary<int, LotEconomyRunner> EconomyRunners;
-	public ReactiveProperty<bool> SceneStarted = new ReactiveProperty<bool>(false);
-	public ReactiveProperty<int> MaxPlotsOpened = new ReactiveProperty<int>(0);
+	public ReactiveProperty<bool> SceneStarted = new ReactiveProperty<bool>();
+	public ReactiveProperty<int> MaxPlotsOpened = new ReactiveProperty<int>();
 	public IObservable<BigDouble> TotalEarningsPerSecond;
 	public Subject<CurrencyTransaction> GemTransactions = new Subject<CurrencyTransaction>();
 	public Subject<CurrencyTransaction> PrestigeMoneyTransactions = new Subject<CurrencyTransaction>();
@@ -42,6 +43,7 @@ public class GameService {
 			Player.AdsInSession++;
 			Player.AdsInLifetime++;
 		}).AddTo(root);
+		iaps.IAPCompleted.Subscribe(_ => Player.PurchasesMade++).AddTo(root);
 	}
 
 	public void AddFundsGold(BigDouble amount) {
@@ -123,24 +125,18 @@ public class GameService {
 /// One change of a currency, reported to analytics.
 /// </summary>
 public class CurrencyTransaction {
-	public string Currency;
-	public string Source;
-	public BigDouble Amount;
-	public BigDouble Balance;
+	readonly Dictionary<string, string> data;
 
 	public CurrencyTransaction(string currency, string source, BigDouble amount, BigDouble balance) {
-		Currency = currency;
-		Source = source;
-		Amount = amount;
-		Balance = balance;
+		data = new Dictionary<string, string> {
+			{ "Currency", currency },
+			{ "Source", source },
+			{ "Amount", amount.ToString() },
+			{ "Balance", balance.ToString() }
+		};
 	}
 
 	public Dictionary<string, string> asDictionary() {
-		return new Dictionary<string, string> {
-			{ "Currency", Currency },
-			{ "Source", Source },
-			{ "Amount", Amount.ToString() },
-			{ "Balance", Balance.ToString() }
-		};
+		return data;
 	}
 }

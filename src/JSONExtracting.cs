@@ -29,8 +29,7 @@ public static class JSONExtracting {
 	}
 
 	public static int asInt(this JSONObject json, string key, Func<int> fallback) {
-		var f = field(json, key);
-		return f != null && f.IsNumber ? (int)(f.useInt ? f.i : (long)f.n) : fallback();
+		return (int)json.asLong(key, () => fallback());
 	}
 
 	public static float asFloat(this JSONObject json, string key, Func<float> fallback) {

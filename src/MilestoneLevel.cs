@@ -7,7 +7,7 @@ using System.Linq;
 /// price (0: no power needed).
 /// </summary>
 public class MilestoneLevel {
-	public static readonly MilestoneLevel ZERO_LEVEL = new MilestoneLevel { level = 0, requirementMultiplier = 0, booster = new Booster { Type = BoosterType.profit, Multiplier = 1 } };
+	public static readonly MilestoneLevel ZERO_LEVEL = new MilestoneLevel { booster = new Booster { Type = BoosterType.profit, Multiplier = 1 } };
 
 	public long level;
 	public float requirementMultiplier;
@@ -16,10 +16,10 @@ public class MilestoneLevel {
 
 public static class MilestoneLevelExtensions {
 	/// <summary>
-	/// The milestones reached at this level, in level order.
+	/// The milestones reached at this level (the tables' lists are in level order).
 	/// </summary>
 	public static IEnumerable<MilestoneLevel> owned(this IEnumerable<MilestoneLevel> milestones, long level) {
-		return milestones.Where(m => m.level <= level).OrderBy(m => m.level).ToList();
+		return milestones.Where(m => m.level <= level).ToList();
 	}
 
 	public static IEnumerable<MilestoneLevel> ofType(this IEnumerable<MilestoneLevel> milestones, BoosterType type) {

@@ -19,7 +19,7 @@ public class NewsEventRunner
 	[Inject] AdService ads;
 	[Inject(Id = "Root")] GameObject root;
 
-	public static readonly NewsEvent NoEvent = new NewsEvent(NewsEventType.None, 0, 0, 0, null);
+	static readonly NewsEvent NoEvent = new NewsEvent(NewsEventType.None, 0, 0, 0, null);
 
 	public ReactiveProperty<NewsEvent> ActiveNewsEvent = new ReactiveProperty<NewsEvent>(NoEvent);
 	public ReactiveProperty<NewsEvent> AvailableNewsEvent = new ReactiveProperty<NewsEvent>(NoEvent);

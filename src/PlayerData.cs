@@ -7,16 +7,16 @@ using UniRx;
 /// save; the defaults come from its fallbacks.
 /// </summary>
 public class PlayerData : BaseData {
-	public ReactiveProperty<BigDouble> Money = new ReactiveProperty<BigDouble>(BigDouble.ZERO);
-	public ReactiveProperty<BigDouble> Love = new ReactiveProperty<BigDouble>(BigDouble.ZERO);
-	public ReactiveProperty<BigDouble> PrestigeMoney = new ReactiveProperty<BigDouble>(BigDouble.ZERO);
-	public ReactiveProperty<BigDouble> LifetimeMoney = new ReactiveProperty<BigDouble>(BigDouble.ZERO);
-	public ReactiveProperty<BigDouble> MoneyUntilPrestige = new ReactiveProperty<BigDouble>(BigDouble.ZERO);
-	public ReactiveProperty<BigDouble> LifetimeLove = new ReactiveProperty<BigDouble>(BigDouble.ZERO);
-	public ReactiveProperty<BigDouble> LastPrestigeLifetimeLove = new ReactiveProperty<BigDouble>(BigDouble.ZERO);
-	public ReactiveProperty<BigDouble> KeysRequiredToPrestige = new ReactiveProperty<BigDouble>(BigDouble.ZERO);
-	public ReactiveProperty<BigDouble> LifetimePrestigeMoney = new ReactiveProperty<BigDouble>(BigDouble.ZERO);
-	public ReactiveProperty<BigDouble> SuitcasePrice = new ReactiveProperty<BigDouble>(BigDouble.ZERO);
+	public ReactiveProperty<BigDouble> Money = new ReactiveProperty<BigDouble>();
+	public ReactiveProperty<BigDouble> Love = new ReactiveProperty<BigDouble>();
+	public ReactiveProperty<BigDouble> PrestigeMoney = new ReactiveProperty<BigDouble>();
+	public ReactiveProperty<BigDouble> LifetimeMoney = new ReactiveProperty<BigDouble>();
+	public ReactiveProperty<BigDouble> MoneyUntilPrestige = new ReactiveProperty<BigDouble>();
+	public ReactiveProperty<BigDouble> LifetimeLove = new ReactiveProperty<BigDouble>();
+	public ReactiveProperty<BigDouble> LastPrestigeLifetimeLove = new ReactiveProperty<BigDouble>();
+	public ReactiveProperty<BigDouble> KeysRequiredToPrestige = new ReactiveProperty<BigDouble>();
+	public ReactiveProperty<BigDouble> LifetimePrestigeMoney = new ReactiveProperty<BigDouble>();
+	public ReactiveProperty<BigDouble> SuitcasePrice = new ReactiveProperty<BigDouble>();
 
 	public ReactiveProperty<long> Gems = new ReactiveProperty<long>();
 	public ReactiveProperty<long> LifetimeGems = new ReactiveProperty<long>();
@@ -42,7 +42,7 @@ public class PlayerData : BaseData {
 	public ReactiveProperty<int> UnopenedSilverSuitcases = new ReactiveProperty<int>();
 	public ReactiveProperty<int> UnopenedGoldenSuitcases = new ReactiveProperty<int>();
 	public ReactiveProperty<int> UnopenedDiamondSuitcases = new ReactiveProperty<int>();
-	public ReactiveProperty<int> CityGlobalMultiplier = new ReactiveProperty<int>(1);
+	public ReactiveProperty<int> CityGlobalMultiplier = new ReactiveProperty<int>();
 	public ReactiveProperty<int> ZaltatiaInfoSeen = new ReactiveProperty<int>();
 	public ReactiveProperty<int> SubPrestigeIndex = new ReactiveProperty<int>();
 	public ReactiveProperty<int> EpicPrestigeIndex = new ReactiveProperty<int>();
@@ -54,10 +54,10 @@ public class PlayerData : BaseData {
 
 	public ReactiveProperty<float> Experience = new ReactiveProperty<float>();
 	public ReactiveProperty<float> TaxbreakTimer = new ReactiveProperty<float>();
-	public ReactiveProperty<float> DurableTaxbreakMultiplier = new ReactiveProperty<float>(1);
+	public ReactiveProperty<float> DurableTaxbreakMultiplier = new ReactiveProperty<float>();
 	public ReactiveProperty<float> IAPBundleSuitcaseAdChance = new ReactiveProperty<float>();
 
-	public ReactiveProperty<bool> LastIAPBundlePurchased = new ReactiveProperty<bool>(true);
+	public ReactiveProperty<bool> LastIAPBundlePurchased = new ReactiveProperty<bool>();
 	public ReactiveProperty<bool> IAPBundleHasBeenShown = new ReactiveProperty<bool>();
 	public ReactiveProperty<bool> IAPBetterCarnivalBoosters = new ReactiveProperty<bool>();
 	public ReactiveProperty<bool> PrestigeHappened = new ReactiveProperty<bool>();
@@ -65,18 +65,18 @@ public class PlayerData : BaseData {
 	public ReactiveProperty<bool> HasOpenedCraftAwayFromXPromo = new ReactiveProperty<bool>();
 	public ReactiveProperty<bool> CloudSyncConflict = new ReactiveProperty<bool>();
 
-	public ReactiveProperty<string> NextIAPBundleID = new ReactiveProperty<string>(string.Empty);
-	public ReactiveProperty<string> NewsEventUnusedBuilding = new ReactiveProperty<string>(string.Empty);
-	public ReactiveProperty<string> LastSeenGameVersion = new ReactiveProperty<string>(string.Empty);
+	public ReactiveProperty<string> NextIAPBundleID = new ReactiveProperty<string>();
+	public ReactiveProperty<string> NewsEventUnusedBuilding = new ReactiveProperty<string>();
+	public ReactiveProperty<string> LastSeenGameVersion = new ReactiveProperty<string>();
 
-	public List<LotState> CityState = new List<LotState>();
-	public List<BuildingState> BuildingStates = new List<BuildingState>();
-	public List<CharacterState> CharacterStates = new List<CharacterState>();
-	public Dictionary<string, FBPlayer> FBPlayers = new Dictionary<string, FBPlayer>();
-	public ReactiveCollection<string> UnlockedAchievementIDs = new ReactiveCollection<string>();
-	public ReactiveCollection<string> PurchasedIAPBundleIDs = new ReactiveCollection<string>();
-	public List<string> DevGiftsOpened = new List<string>();
-	public ReactiveCollection<ZaltatiaPlayer> ZaltatiaPlayers = new ReactiveCollection<ZaltatiaPlayer>();
+	public List<LotState> CityState;
+	public List<BuildingState> BuildingStates;
+	public List<CharacterState> CharacterStates;
+	public Dictionary<string, FBPlayer> FBPlayers;
+	public ReactiveCollection<string> UnlockedAchievementIDs;
+	public ReactiveCollection<string> PurchasedIAPBundleIDs;
+	public List<string> DevGiftsOpened;
+	public ReactiveCollection<ZaltatiaPlayer> ZaltatiaPlayers;
 
 	public bool AchievementServicePermissionState;
 	public string AchievementPermissionAskedVersion;

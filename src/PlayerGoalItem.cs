@@ -64,7 +64,7 @@ public class PlayerGoalItem
 
     IObservable<BigDouble> collects()
     {
-        return Observable.Merge(game.EconomyRunners.Values.Select(r => (IObservable<BigDouble>)r.MoneyCollects));
+        return game.EconomyRunners.Values.Select(r => r.MoneyCollects).Merge();
     }
 
     static IObservable<BigDouble> countFromNow(ReactiveProperty<int> counter)

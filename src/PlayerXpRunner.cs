@@ -33,9 +33,8 @@ public class PlayerXpRunner
         xpPerSource = TSVParser.parser.parseResource("xp_sources").Skip(1)
             .ToDictionary(l => l.asEnum<PlayerXpSource>(0, l.toError<PlayerXpSource>()), l => l.asInt(1, l.toError<int>()));
 
-        CurrentLevel = playerData.Experience.Select(xp => levels.LastOrDefault(l => l.Xp <= xp) ?? levels[0])
-            .DistinctUntilChanged().ToReadOnlyReactiveProperty();
-        PlayerLevel = CurrentLevel.Select(l => l.Level).DistinctUntilChanged().ToReadOnlyReactiveProperty();
+        CurrentLevel = playerData.Experience.Select(xp => levels.Last(l => l.Xp <= xp)).ToReadOnlyReactiveProperty();
+        PlayerLevel = CurrentLevel.Select(l => l.Level).ToReadOnlyReactiveProperty();
 
         XpCollects.Subscribe(collect =>
         {

@@ -10,7 +10,6 @@ public class PoolManager : MonoBehaviour {
 	List<GameObject> pooled = new List<GameObject>();
 
 	public T GetPooledComponent<T>() where T : Component {
-		pooled.RemoveAll(p => p == null);
 		var free = pooled.FirstOrDefault(p => !p.activeSelf);
 		if (free == null) {
 			free = Instantiate(Prefab, transform);

@@ -12,13 +12,14 @@ public class SlerpParticle : MonoBehaviour {
 	string trigger;
 
 	public void SlerpParticlesToUI(Vector3 from, Vector3 to, float journeyTime, Animator hit, string trigger, Camera uiCamera = null) {
-		this.from = from;
+		// A world start is seen through the main camera and placed in the UI camera's world.
+		this.from = uiCamera == null ? from : uiCamera.ViewportToWorldPoint(Camera.main.WorldToViewportPoint(from));
 		this.to = to;
 		this.journeyTime = journeyTime;
 		this.hit = hit;
 		this.trigger = trigger;
 		elapsed = 0;
-		transform.position = from;
+		transform.position = this.from;
 		gameObject.SetActive(true);
 	}
 

@@ -67,8 +67,7 @@ public class SuitcaseRunner
 	public void StartOpeningSequenceTutorial() {
 		var built = playerData.CityState.Where(l => l.Active.Value).ToList();
 		var lot = built.FirstOrDefault(l => !buildingLoader.isTownHall(l)) ?? built.First();
-		var target = playerData.BuildingStates.Find(bs => bs.Building == lot.Building.Value);
-		openFound(playerData.UnopenedSuitcases, SuitcaseType.Normal, () => target);
+		openFound(playerData.UnopenedSuitcases, SuitcaseType.Normal, playerData.BuildingStates.Find(bs => bs.Building == lot.Building.Value));
 	}
 
 	public void StartOpeningSequenceNormal() {
@@ -95,18 +94,18 @@ public class SuitcaseRunner
 		open(SuitcaseType.Diamond, "bought", null);
 	}
 
-	void openFound(ReactiveProperty<int> unopened, SuitcaseType type, Func<BuildingState> target) {
+	void openFound(ReactiveProperty<int> unopened, SuitcaseType type, BuildingState target) {
 		if (unopened.Value <= 0)
 			return;
 		unopened.Value -= 1;
 		open(type, "found", target);
 	}
 
-	void open(SuitcaseType type, string origin, Func<BuildingState> target) {
+	void open(SuitcaseType type, string origin, BuildingState target) {
 		var content = contents[type];
 		playerData.LifetimeSuitcases.Value += 1;
 
-		var picks = Enumerable.Range(0, content.Blueprints).Select(_ => target != null ? target() : pickBuilding(content)).GroupBy(bs => bs).ToList();
+		var picks = Enumerable.Range(0, content.Blueprints).Select(_ => target ?? pickBuilding(content)).GroupBy(bs => bs).ToList();
 		foreach (var pick in picks) {
 			var state = pick.Key;
 			var before = state.Level.Value;
@@ -143,12 +142,10 @@ public class SuitcaseRunner
 		var legendary = content.LegendaryChance * (news == NewsEventType.LegendaryBlueprints ? 2 : 1);
 		var rare = content.RareChance * (news == NewsEventType.RareBlueprints ? 2 : 1);
 		var roll = UnityEngine.Random.value;
-		Func<BuildingRarity, bool> rarity = roll < legendary ? (Func<BuildingRarity, bool>)(r => r == BuildingRarity.Legendary)
-			: roll < legendary + rare ? (Func<BuildingRarity, bool>)(r => r == BuildingRarity.Rare)
-			: r => r != BuildingRarity.Legendary && r != BuildingRarity.Rare;
+		var rarity = roll < legendary ? BuildingRarity.Legendary : roll < legendary + rare ? BuildingRarity.Rare : BuildingRarity.Common;
 
 		var categories = playerData.CityState.Where(l => l.Active.Value).Select(l => l.Building.Value.category).ToList();
-		var ofRarity = playerData.BuildingStates.Where(bs => rarity(bs.Building.Rarity)).ToList();
+		var ofRarity = playerData.BuildingStates.Where(bs => bs.Building.Rarity == rarity).ToList();
 		var pool = ofRarity.Where(bs => categories.Contains(bs.Building.category)).ToList();
 		if (pool.Count == 0)
 			pool = ofRarity.Count > 0 ? ofRarity : playerData.BuildingStates;

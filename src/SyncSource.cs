@@ -3,6 +3,5 @@
 /// </summary>
 public enum SyncSource
 {
-	CLOUD,
-	LOCAL
+	CLOUD
 }

@@ -9,10 +9,7 @@ public class TSVParser {
 	public static readonly TSVParser parser = new TSVParser();
 
 	public IEnumerable<string[]> parseResource(string name) {
-		var asset = Resources.Load<TextAsset>(name);
-		if (asset == null)
-			throw new System.IO.FileNotFoundException("TSV resource not found: " + name);
-		return asset.text.Split('\n')
+		return Resources.Load<TextAsset>(name).text.Split('\n')
 			.Select(line => line.TrimEnd('\r'))
 			.Where(line => line.Trim().Length > 0)
 			.Select(line => line.Split('\t'))

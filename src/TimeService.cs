@@ -1,8 +1,7 @@
 using System;
 
 /// <summary>
-/// The game's clock in DateTime ticks (UTC). Offset moves it, e.g. a test that lets an hour pass:
-/// timeService.Offset += TimeSpan.TicksPerHour.
+/// The game's clock in DateTime ticks (UTC); Offset moves it (tests let time pass with it).
 /// </summary>
 public class TimeService {
 	public long Offset;

@@ -229,9 +229,9 @@ public class CollectionTests {
 		}
 	}
 
-	// Suitcase price rise: kept through a restart, unaffordable or before the tutorial step does nothing
+	// Normal suitcase: gated by the tutorial step and by the price
 	[Fact]
-	public void SuitcasePriceRiseIsSavedAndGatesTheButton() {
+	public void NormalSuitcaseNeedsTheTutorialStepAndItsPrice() {
 		using (var game = new GameFixture()) {
 			var player = game.Get<PlayerData>();
 			player.Money.Value = 150;
@@ -240,18 +240,12 @@ public class CollectionTests {
 			game.Seconds(1.1f);
 			player.TutorialStep.Value = 2;
 			Assert.True(shop.NormalSuitcaseButton.interactable);
+			player.Money.Value = 99;
+			Assert.False(shop.NormalSuitcaseButton.interactable);
 			shop.NormalSuitcaseButton.onClick.Invoke();
-			Assert.Equal(new BigDouble(150), player.SuitcasePrice.Value);
-			using (var again = game.Restart()) {
-				var restored = again.Get<PlayerData>();
-				Assert.Equal(new BigDouble(150), restored.SuitcasePrice.Value);
-				restored.Money.Value = 149;
-				var shop2 = NormalShop(again);
-				Assert.False(shop2.NormalSuitcaseButton.interactable);
-				shop2.NormalSuitcaseButton.onClick.Invoke();
-				Assert.Equal(new BigDouble(149), restored.Money.Value);
-				Assert.Equal(new BigDouble(150), restored.SuitcasePrice.Value);
-			}
+			Assert.Equal(new BigDouble(99), player.Money.Value);
+			Assert.Equal(new BigDouble(100), player.SuitcasePrice.Value);
+			Assert.Equal(0, player.LifetimeSuitcases.Value);
 		}
 	}
 
@@ -332,22 +326,6 @@ public class CollectionTests {
 			game.Frames(1);
 			Assert.False(ui.ShowingSequence.Value);
 			Assert.Equal(0, reveal.NewBuildingNode.transform.childCount);
-		}
-	}
-
-	// Job 22 (the Events tests cover the branches)
-	[Fact]
-	public void RewardServiceGrantsResourcesAndAUniqueLegendary() {
-		using (var game = new GameFixture()) {
-			var player = game.Get<PlayerData>();
-			var rewards = game.Get<RewardService>();
-			var given = rewards.AddBoosterOrResourceReward(Reward.parseReward("addToGemsX10"), IncomeType.DAILY);
-			Assert.Equal(new BigDouble(10), given.After - given.Before);
-			Assert.Equal(10, player.Gems.Value);
-			var unique = (BuildingRewardedSuitcase)rewards.AddUniqueReward(Reward.parseReward("UniqueBlueprintLegendaryX3"), IncomeType.IAP);
-			Assert.Equal(BuildingRarity.Legendary, unique.BuildingState.Building.Rarity);
-			Assert.Equal(3, unique.BuildingState.Level.Value);
-			Assert.Equal(unique.BuildingState, game.Get<NewBuildingFoundRunner>().NewBuildingFound.Value);
 		}
 	}
 

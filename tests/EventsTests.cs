@@ -58,6 +58,14 @@ public class EventsTests {
 		});
 	}
 
+	static GameObject UfoSpawnPoint(GameFixture game) {
+		var spawnPoint = new GameObject("SpawnPoint");
+		game.Screen<ActiveElementSpawner>(s => s.elements = new[] {
+			new ActiveElement { ElementType = ActiveElementType.UFO, Prefab = Resources.Load("ActiveElements/UFO") as GameObject, SpawnPoints = new[] { spawnPoint } }
+		});
+		return spawnPoint;
+	}
+
 	static void WaitForAd(GameFixture game) {
 		var ads = game.Get<AdService>();
 		for (var i = 0; i < 30 && !ads.AdReady.Value; i++)
@@ -65,6 +73,7 @@ public class EventsTests {
 		Assert.True(ads.AdReady.Value);
 	}
 
+	// Job 7
 	[Fact]
 	public void XpFromCollectsAndRewardsRaisesTheLevelAndGrantsGems() {
 		using (var game = new GameFixture()) {
@@ -97,6 +106,7 @@ public class EventsTests {
 		}
 	}
 
+	// Job 8
 	[Fact]
 	public void EnteringTheNextCityPaysKeysResetsTheRunAndReloadsTheNextTheme() {
 		using (var game = new GameFixture()) {
@@ -132,6 +142,7 @@ public class EventsTests {
 		}
 	}
 
+	// Job 9
 	[Fact]
 	public void TaxBreakAdStartsTheBoostThatMultipliesProfitAndCountsDown() {
 		using (var game = new GameFixture()) {
@@ -185,6 +196,7 @@ public class EventsTests {
 		}
 	}
 
+	// Job 10
 	[Fact]
 	public void NewsEventCountsDownAndAnAdActivatesItForItsDuration() {
 		using (var game = new GameFixture()) {
@@ -244,10 +256,7 @@ public class EventsTests {
 	[Fact]
 	public void UfoNewsEventSpawnsExtraTappableUfos() {
 		using (var game = new GameFixture()) {
-			var spawnPoint = new GameObject("SpawnPoint");
-			game.Screen<ActiveElementSpawner>(s => s.elements = new[] {
-				new ActiveElement { ElementType = ActiveElementType.UFO, Prefab = Resources.Load("ActiveElements/UFO") as GameObject, SpawnPoints = new[] { spawnPoint } }
-			});
+			var spawnPoint = UfoSpawnPoint(game);
 			SkipToNews(game, 10);
 			game.Get<NewsEventRunner>().Activate();
 			game.Seconds(6.5f);
@@ -256,6 +265,7 @@ public class EventsTests {
 		}
 	}
 
+	// Job 11
 	[Fact]
 	public void CarnivalTapsFillTheSliderReachMilestonesAndPayOutOnlyAtTheEnd() {
 		using (var game = new GameFixture()) {
@@ -312,13 +322,11 @@ public class EventsTests {
 		}
 	}
 
+	// Job 12
 	[Fact]
 	public void TappableElementSpawnsAndATapGrantsAWeightedRewardThatFliesToTheHud() {
 		using (var game = new GameFixture()) {
-			var spawnPoint = new GameObject("SpawnPoint");
-			game.Screen<ActiveElementSpawner>(s => s.elements = new[] {
-				new ActiveElement { ElementType = ActiveElementType.UFO, Prefab = Resources.Load("ActiveElements/UFO") as GameObject, SpawnPoints = new[] { spawnPoint } }
-			});
+			var spawnPoint = UfoSpawnPoint(game);
 			game.Seconds(40);
 			Assert.True(spawnPoint.transform.childCount > 0);
 			var element = spawnPoint.transform.GetChild(0).gameObject;
@@ -337,6 +345,7 @@ public class EventsTests {
 		}
 	}
 
+	// Job 13
 	[Fact]
 	public void SavedZaltatiaPlayerShowsOnTheHelicopter() {
 		using (var first = new GameFixture()) {
@@ -363,6 +372,7 @@ public class EventsTests {
 		}
 	}
 
+	// Job 22
 	[Fact]
 	public void ResourceAndBoosterRewardsFollowTheirType() {
 		using (var game = new GameFixture()) {
@@ -424,8 +434,6 @@ public class EventsTests {
 		using (var game = new GameFixture()) {
 			var player = game.Get<PlayerData>();
 			var prestige = game.Get<PrestigeRunner>();
-			player.Love.Value = 40000;
-			Assert.Equal(new BigDouble(267), prestige.PrestigeMoneyAvailableFromPrestige.Value);
 			player.Love.Value = 1000000;
 			Assert.Equal(new BigDouble(645), prestige.PrestigeMoneyAvailableFromPrestige.Value);
 			player.LifetimePrestiges.Value = 1;

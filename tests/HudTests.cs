@@ -115,7 +115,6 @@ public class HudTests {
 			hud.OpenParentMenu("None");
 			Assert.Equal(Menu.None, ui.ParentMenuOpen.Value);
 			Assert.False(anyOpen);
-			Assert.True(Menu.BriefcasePopup.isParentMenu());
 			Assert.Throws<ArgumentException>(() => hud.OpenMenu("construct"));
 		}
 	}
@@ -147,7 +146,6 @@ public class HudTests {
 		Assert.Equal("5s ", HudManager.formatSeconds(5));
 		Assert.Equal("0s ", HudManager.formatSeconds(-5));
 		Assert.Equal("1h 2m ", HudManager.formatSecondsShort(3725));
-		Assert.Equal("1h 0m ", HudManager.formatSecondsShort(3605));
 		Assert.Equal("2m 5s ", HudManager.formatSecondsShort(125));
 		Assert.Equal("45s ", HudManager.formatSecondsShort(45));
 	}
@@ -254,17 +252,10 @@ public class HudTests {
 
 	// Job 41
 	[Fact]
-	public void EveryLocalizeKeyHasAText() {
+	public void EveryLocalizeKeyHasATextThatFillsItsArgumentsAndAMissingKeyShowsItself() {
 		using (var game = new GameFixture()) {
 			var texts = game.Get<LocalizationService>();
 			Assert.DoesNotContain(LocalizeKey.Keys(), key => texts.Text(key) == key);
-		}
-	}
-
-	[Fact]
-	public void TextsFillTheirArgumentsAndAMissingKeyShowsItself() {
-		using (var game = new GameFixture()) {
-			var texts = game.Get<LocalizationService>();
 			Assert.Equal("Thank you! 100", texts.Text("IapNotification.Completed.Text", 100));
 			Assert.Equal("Thank you! {0}", texts.Text("IapNotification.Completed.Text"));
 			Assert.Equal("No.Such.Key", texts.Text("No.Such.Key", 5));

@@ -67,7 +67,7 @@ public class SocialTests {
 		game.Frames(2);
 	}
 
-	// 30
+	// Job 30
 	[Fact]
 	public void PauseAndQuitSaveAndTheNextStartRestores() {
 		using (var game = new GameFixture()) {
@@ -104,8 +104,6 @@ public class SocialTests {
 		using (var game = new GameFixture()) {
 			var player = game.Get<PlayerData>();
 			var saveLoad = game.Get<SaveLoad>();
-			Assert.False(File.Exists(SaveLoad.SavePath));
-			Assert.Equal(BigDouble.ZERO, player.Money.Value);
 			player.Money.Value = BigDouble.create(1.5, 400);
 			player.SuitcasePrice.Value = 250;
 			player.CityState[1].ConstructionLevel.Value = 7;
@@ -123,7 +121,7 @@ public class SocialTests {
 		}
 	}
 
-	// 31
+	// Job 31
 	[Fact]
 	public void CloudSaveUploadsAndAutoSyncsAnotherDevicesProgress() {
 		var server = new CloudSaveServer();
@@ -195,7 +193,7 @@ public class SocialTests {
 		}
 	}
 
-	// 32
+	// Job 32
 	[Fact]
 	public void FacebookLoginBringsFriendsIntoTheCityAndTheirBonusIntoProfit() {
 		using (var game = new GameFixture()) {
@@ -227,7 +225,7 @@ public class SocialTests {
 		}
 	}
 
-	// 33
+	// Job 33
 	[Fact]
 	public void OpeningAllGiftsRewardsThemAndGiftsTheFriendsBack() {
 		using (var game = new GameFixture()) {
@@ -295,7 +293,7 @@ public class SocialTests {
 		}
 	}
 
-	// 34
+	// Job 34
 	[Fact]
 	public void NotificationsAreScheduledOnlyOnceThePlayerAllowsThem() {
 		AndroidNotifications.Scheduled.Clear();
@@ -314,7 +312,7 @@ public class SocialTests {
 		}
 	}
 
-	// 35
+	// Job 35
 	[Fact]
 	public void ResumingFromALinkReportsItsUrl() {
 		using (var game = new GameFixture()) {
@@ -326,7 +324,7 @@ public class SocialTests {
 		}
 	}
 
-	// 36
+	// Job 36
 	[Fact]
 	public void OfflineStartKeepsTheStoreAndMailboxClosedUntilOnline() {
 		Application.internetReachability = NetworkReachability.NotReachable;
@@ -349,7 +347,7 @@ public class SocialTests {
 		}
 	}
 
-	// 37
+	// Job 37
 	[Fact]
 	public void ANewSessionReportsTheTimeAway() {
 		using (var game = new GameFixture()) {

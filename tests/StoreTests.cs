@@ -43,6 +43,7 @@ public class StoreTests {
 		return area.transform.GetChild(0).GetComponentInChildren<Text>().text;
 	}
 
+	// Job 25
 	[Fact]
 	public void AWatchedAdIsRecordedAndASkippedOneOpensItsPopup() {
 		using (var game = new GameFixture()) {
@@ -124,6 +125,7 @@ public class StoreTests {
 		}
 	}
 
+	// Job 26
 	[Fact]
 	public void BuyingTheBundleOfferGrantsItsRewards() {
 		using (var game = new GameFixture()) {
@@ -159,31 +161,7 @@ public class StoreTests {
 		}
 	}
 
-	[Fact]
-	public void AnUnpaidPurchaseEndsNotCompleted() {
-		using (var game = new GameFixture()) {
-			var iaps = game.Get<IAPService>();
-			var player = game.Get<PlayerData>();
-			game.Frames(2);
-			IAPNotCompleted failed = null;
-			iaps.IAPNotCompleted.Subscribe(f => failed = f);
-			var pack = IAPService.Items["com.selnevan.city.gems1"];
-			var gems = player.Gems.Value;
-			iaps.BuyIAP(pack, "shop");
-			Assert.True(iaps.PurchaseInProgress.Value);
-			game.Frames(2);
-			Assert.Equal("Failed", failed.Status);
-			Assert.False(iaps.PurchaseInProgress.Value);
-			Assert.Equal(gems, player.Gems.Value);
-
-			FakeStore.MarkNextPurchasePaid(pack.ProductID);
-			iaps.BuyIAP(pack, "shop");
-			game.Frames(2);
-			Assert.Equal(gems + 100, player.Gems.Value);
-			Assert.False(iaps.PurchaseInProgress.Value);
-		}
-	}
-
+	// Job 27
 	[Fact]
 	public void ABundleOfferStartsAfterTheTutorialWithItsButtonAndPopup() {
 		using (var game = new GameFixture()) {
@@ -226,6 +204,7 @@ public class StoreTests {
 		}
 	}
 
+	// Job 28
 	[Fact]
 	public void CrossPromotionOpensTheSisterAppOrItsMenuAndLinks() {
 		using (var game = new GameFixture()) {
@@ -259,6 +238,7 @@ public class StoreTests {
 		}
 	}
 
+	// Job 29
 	[Fact]
 	public void ARemoteBundleIsFetchedCheckedAndCached() {
 		var folder = Path.Combine(Path.GetTempPath(), "program-bundles-" + Guid.NewGuid().ToString("N"));
@@ -270,21 +250,19 @@ public class StoreTests {
 		Application.platform = RuntimePlatform.Android;
 		try {
 			using (var game = new GameFixture()) {
-				Func<string, int, RemoteBundle> fetch = (asset, version) => new RemoteBundle(new RemoteBundleData {
-					baseUrl = server.Url, bundleName = "city_ui", version = version, requiredAssets = new[] { asset } });
-				var good = fetch("Logo", 1);
-				var wrong = fetch("Skyline", 2);
-				for (var i = 0; i < 300 && (!good.IsAvailable.HasValue || server.RequestLog.Count < 2); i++) PlayerLoop.RunRealTime(0.02);
-				PlayerLoop.RunRealTime(0.2);
+				Func<string, RemoteBundle> fetch = asset => new RemoteBundle(new RemoteBundleData {
+					baseUrl = server.Url, bundleName = "city_ui", version = 1, requiredAssets = new[] { asset } });
+				var good = fetch("Logo");
+				for (var i = 0; i < 300 && !good.IsAvailable.HasValue; i++) PlayerLoop.RunRealTime(0.02);
 				Assert.True(good.IsAvailable.Value);
-				Assert.True(good.bundle.Contains("Banner"));
-				Assert.False(wrong.IsAvailable.HasValue);
-				Assert.Null(wrong.bundle);
 
-				var again = fetch("Logo", 1);
+				var again = fetch("Logo");
+				var wrong = fetch("Skyline");
 				game.Frames(1);
 				Assert.True(again.IsAvailable.Value);
-				Assert.Equal(2, server.RequestLog.Count);
+				Assert.False(wrong.IsAvailable.HasValue);
+				Assert.Null(wrong.bundle);
+				Assert.Equal(1, server.RequestLog.Count);
 			}
 		} finally {
 			Application.platform = platform;

@@ -1,5 +1,5 @@
 // Stand-in for the AppLovin Unity plugin (static AppLovin): a rewarded interstitial becomes ready the frame after it is asked
-// to load; a shown ad reports displayed, began and hidden over the next frames. Events reach the listener GameObject's
+// to load; a shown ad reports displayed and began, then hidden, over the next frames. Events reach the listener GameObject's
 // onAppLovinEventReceived(string), as the plugin's UnitySendMessage does.
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -17,7 +17,7 @@ public static class AppLovin
 	public static void LoadRewardedInterstitial()
 	{
 		Debug.Log("[AppLovin] LoadRewardedInterstitial");
-		StandInFrames.Next(() => { ready = true; Send("LOADEDREWARDED"); });
+		UniRx.FrameLoop.AfterFrames(0, () => { ready = true; Send("LOADEDREWARDED"); });
 	}
 
 	public static void ShowRewardedInterstitial(string placement)
@@ -25,11 +25,11 @@ public static class AppLovin
 		Debug.Log("[AppLovin] ShowRewardedInterstitial " + placement + (ready ? "" : " (no ad loaded)"));
 		if (!ready) return;
 		ready = false;
-		StandInFrames.Next(() =>
+		UniRx.FrameLoop.AfterFrames(0, () =>
 		{
 			Send("DISPLAYEDREWARDED");
 			Send("VIDEOBEGAN");
-			StandInFrames.Next(() => { Send("VIDEOSTOPPED"); Send("REWARDAPPROVEDINFO"); Send("HIDDENREWARDED"); });
+			UniRx.FrameLoop.AfterFrames(0, () => Send("HIDDENREWARDED"));
 		});
 	}
 

@@ -1,13 +1,13 @@
 // Stand-in for the Chartboost SDK (ChartboostSDK.Chartboost, CBLocation, CBImpressionError): an interstitial is cached the
-// frame after cacheInterstitial; a shown one asks shouldDisplayInterstitial, then reports closed the next frame.
+// frame after cacheInterstitial; a shown one asks shouldDisplayInterstitial, then reports closed the next frame. Nothing is
+// cached unless asked (the game turns auto-caching off).
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 
 namespace ChartboostSDK
 {
-	public enum CBImpressionError { Internal, InternetUnavailable, NoAdFound, SessionNotStarted, UserCancellation }
+	public enum CBImpressionError { NoAdFound }
 
 	public class CBLocation
 	{
@@ -26,14 +26,13 @@ namespace ChartboostSDK
 		public static event Action<CBLocation, CBImpressionError> didFailToLoadInterstitial;
 
 		static readonly HashSet<string> cached = new HashSet<string>();
-		static bool autoCache = true;
 
-		public static void setAutoCacheAds(bool autoCacheAds) { autoCache = autoCacheAds; }
+		public static void setAutoCacheAds(bool autoCacheAds) { }
 
 		public static void cacheInterstitial(CBLocation location)
 		{
 			Debug.Log("[Chartboost] cacheInterstitial " + location);
-			StandInFrames.Next(() => { cached.Add(location.ToString()); if (didCacheInterstitial != null) didCacheInterstitial(location); });
+			UniRx.FrameLoop.AfterFrames(0, () => { cached.Add(location.ToString()); if (didCacheInterstitial != null) didCacheInterstitial(location); });
 		}
 
 		public static void showInterstitial(CBLocation location)
@@ -41,16 +40,14 @@ namespace ChartboostSDK
 			Debug.Log("[Chartboost] showInterstitial " + location);
 			if (!cached.Remove(location.ToString()))
 			{
-				StandInFrames.Next(() => { if (didFailToLoadInterstitial != null) didFailToLoadInterstitial(location, CBImpressionError.NoAdFound); });
+				UniRx.FrameLoop.AfterFrames(0, () => { if (didFailToLoadInterstitial != null) didFailToLoadInterstitial(location, CBImpressionError.NoAdFound); });
 				return;
 			}
-			var show = shouldDisplayInterstitial == null || shouldDisplayInterstitial.GetInvocationList().Cast<Func<CBLocation, bool>>().All(f => f(location));
-			if (!show) return;
-			StandInFrames.Next(() =>
+			if (shouldDisplayInterstitial != null && !shouldDisplayInterstitial(location)) return;
+			UniRx.FrameLoop.AfterFrames(0, () =>
 			{
 				Debug.Log("[Chartboost] interstitial closed " + location);
 				if (didCloseInterstitial != null) didCloseInterstitial(location);
-				if (autoCache) cacheInterstitial(location);
 			});
 		}
 	}

@@ -1,13 +1,12 @@
 // Stand-in for the VisualPlay Challenges SDK (VisualPlay.Challenges): Configure reports init the next frame; AvailableChallenges
 // reports a challenge Available the next frame; ShowChallenge reports it solved (Success) the next frame, after which none is
-// available until asked again (CancelNextChallenge makes it report OnCancel). The SDK singleton is reached as `Instance`
-// (VintraProvider calls Instance.Configure(...) unqualified), so it is a static class of that name.
+// available until asked again (CancelNextChallenge makes it report OnCancel). The game calls the SDK as `Instance`.
 using UnityEngine;
 
 namespace VisualPlay.Challenges
 {
-	public enum VPCINIT { Success, Failed }
-	public enum VPCHALLENGE { Available, NotAvailable, Success, Failed }
+	public enum VPCINIT { Success }
+	public enum VPCHALLENGE { Available, NotAvailable, Success }
 
 	public delegate void VPChallengesInit(VPCINIT result);
 	public delegate void VPChallengesAvChallanges(VPCHALLENGE result);
@@ -16,12 +15,11 @@ namespace VisualPlay.Challenges
 
 	public class VisualPlayOptions
 	{
-		public string AppId, UserId, Language;
-		public bool ChallengeFinalizeFeedback = true;
+		public string AppId, UserId;
 		public VisualPlayOptions(string appId) { AppId = appId; }
 		public VisualPlayOptions SetUserId(string userId) { UserId = userId; return this; }
-		public VisualPlayOptions SetChallengeFinalizeFeedback(bool feedback) { ChallengeFinalizeFeedback = feedback; return this; }
-		public VisualPlayOptions SetLanguage(string language) { Language = language; return this; }
+		public VisualPlayOptions SetChallengeFinalizeFeedback(bool feedback) { return this; }
+		public VisualPlayOptions SetLanguage(string language) { return this; }
 	}
 
 	public static class Instance
@@ -38,23 +36,23 @@ namespace VisualPlay.Challenges
 		public static void Configure(VisualPlayOptions options)
 		{
 			Debug.Log("[VPChallenges] Configure app " + options.AppId + " user " + options.UserId);
-			StandInFrames.Next(() => { if (OnInit != null) OnInit(VPCINIT.Success); });
+			UniRx.FrameLoop.AfterFrames(0, () => { if (OnInit != null) OnInit(VPCINIT.Success); });
 		}
 
 		public static void AvailableChallenges()
 		{
 			Debug.Log("[VPChallenges] AvailableChallenges");
-			StandInFrames.Next(() => { available = true; if (OnAvailableChallenges != null) OnAvailableChallenges(VPCHALLENGE.Available); });
+			UniRx.FrameLoop.AfterFrames(0, () => { available = true; if (OnAvailableChallenges != null) OnAvailableChallenges(VPCHALLENGE.Available); });
 		}
 
 		public static void ShowChallenge()
 		{
 			Debug.Log("[VPChallenges] ShowChallenge" + (available ? "" : " (none available)"));
-			if (!available) { StandInFrames.Next(() => { if (OnSolution != null) OnSolution(VPCHALLENGE.NotAvailable); }); return; }
+			if (!available) { UniRx.FrameLoop.AfterFrames(0, () => { if (OnSolution != null) OnSolution(VPCHALLENGE.NotAvailable); }); return; }
 			available = false;
 			var cancel = CancelNextChallenge;
 			CancelNextChallenge = false;
-			StandInFrames.Next(() =>
+			UniRx.FrameLoop.AfterFrames(0, () =>
 			{
 				if (cancel) { if (OnCancel != null) OnCancel(); }
 				else if (OnSolution != null) OnSolution(VPCHALLENGE.Success);

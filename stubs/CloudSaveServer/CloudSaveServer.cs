@@ -1,7 +1,8 @@
 // Stand-in for the game's cloud-save server and its asset-bundle host: a local HTTP server on 127.0.0.1.
 // GET/POST <Url>saved-game/{appId}/{userId}/android keep one envelope per user; the answer adds ServerTimestamp,
 // SaveDeviceOffset (saving device's clock minus the server's at save time) and OriginatorDeviceTicks-<originatorId>
-// (the device ticks of each originator's last save). Any other GET serves <BundleFolder>/<path> (e.g. <version>/<platform>/<name>).
+// (the device ticks of each originator's last save). Any other path serves the file at <bundleFolder>/<path>
+// (e.g. <version>/<platform>/<name>); what is not there answers 404.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -16,24 +17,23 @@ public class CloudSaveServer
 {
 	class Save
 	{
-		public JsonObject Envelope;
+		public string Envelope;
 		public long SaveDeviceOffset;
 		public Dictionary<string, long> OriginatorTicks = new Dictionary<string, long>();
 	}
 
 	public string Url { get; private set; }
-	public string BundleFolder;
-	public Func<long> Now = () => DateTime.UtcNow.Ticks;
 	public readonly List<string> RequestLog = new List<string>();
 
 	readonly int port;
+	readonly string bundleFolder;
 	readonly Dictionary<string, Save> saves = new Dictionary<string, Save>();
 	HttpListener listener;
 
 	public CloudSaveServer(int port = 0, string bundleFolder = null)
 	{
 		this.port = port;
-		BundleFolder = bundleFolder;
+		this.bundleFolder = bundleFolder;
 	}
 
 	public void Start()
@@ -81,7 +81,7 @@ public class CloudSaveServer
 			try { ctx = await l.GetContextAsync(); }
 			catch (Exception) { return; }
 			try { Handle(ctx); }
-			catch (Exception e) { Reply(ctx, 500, "text/plain", Encoding.UTF8.GetBytes(e.Message)); }
+			catch (Exception e) { Reply(ctx, 500, Encoding.UTF8.GetBytes(e.Message)); }
 		}
 	}
 
@@ -93,51 +93,48 @@ public class CloudSaveServer
 		var segs = path.Split('/');
 		if (segs.Length == 4 && segs[0] == "saved-game")
 		{
-			if (string.IsNullOrEmpty(req.QueryString["access_token"])) { Reply(ctx, 401, "text/plain", Encoding.UTF8.GetBytes("missing access_token")); return; }
 			var key = segs[1] + "/" + segs[2];
 			if (req.HttpMethod == "POST")
 			{
 				string body;
 				using (var r = new StreamReader(req.InputStream, Encoding.UTF8)) body = r.ReadToEnd();
 				lock (saves) Store(key, body);
-				Reply(ctx, 200, "application/json", Encoding.UTF8.GetBytes("{\"ServerTimestamp\":" + Now() + "}"));
+				Reply(ctx, 200, new byte[0]);
 				return;
 			}
 			string answer;
 			lock (saves) answer = saves.TryGetValue(key, out var s) ? Answer(s) : null;
-			if (answer == null) Reply(ctx, 404, "application/json", Encoding.UTF8.GetBytes("{\"error\":\"no saved game\"}"));
-			else Reply(ctx, 200, "application/json", Encoding.UTF8.GetBytes(answer));
-			return;
+			if (answer != null) { Reply(ctx, 200, Encoding.UTF8.GetBytes(answer)); return; }
 		}
-		var file = BundleFolder == null ? null : Path.Combine(new[] { BundleFolder }.Concat(segs.Select(Uri.UnescapeDataString)).ToArray());
-		if (req.HttpMethod == "GET" && file != null && File.Exists(file)) Reply(ctx, 200, "application/octet-stream", File.ReadAllBytes(file));
-		else Reply(ctx, 404, "text/plain", Encoding.UTF8.GetBytes("not found"));
+		var file = bundleFolder == null ? null : Path.Combine(new[] { bundleFolder }.Concat(segs.Select(Uri.UnescapeDataString)).ToArray());
+		if (file != null && File.Exists(file)) Reply(ctx, 200, File.ReadAllBytes(file));
+		else Reply(ctx, 404, Encoding.UTF8.GetBytes("not found"));
 	}
+
+	static long Now() { return DateTime.UtcNow.Ticks; }
 
 	void Store(string key, string json)
 	{
-		var env = JsonNode.Parse(json).AsObject();
+		var env = JsonNode.Parse(json);
 		if (!saves.TryGetValue(key, out var s)) saves[key] = s = new Save();
-		var deviceTicks = env["SaveDeviceTicks"] != null ? (long)env["SaveDeviceTicks"] : Now();
-		s.Envelope = env;
+		var deviceTicks = (long)env["SaveDeviceTicks"];
+		s.Envelope = json;
 		s.SaveDeviceOffset = deviceTicks - Now();
-		var originator = (string)env["OriginatorId"];
-		if (originator != null) s.OriginatorTicks[originator] = deviceTicks;
+		s.OriginatorTicks[(string)env["OriginatorId"]] = deviceTicks;
 	}
 
 	string Answer(Save s)
 	{
-		var env = JsonNode.Parse(s.Envelope.ToJsonString()).AsObject();
+		var env = JsonNode.Parse(s.Envelope);
 		env["ServerTimestamp"] = Now();
 		env["SaveDeviceOffset"] = s.SaveDeviceOffset;
 		foreach (var o in s.OriginatorTicks) env["OriginatorDeviceTicks-" + o.Key] = o.Value;
 		return env.ToJsonString();
 	}
 
-	static void Reply(HttpListenerContext ctx, int status, string contentType, byte[] bytes)
+	static void Reply(HttpListenerContext ctx, int status, byte[] bytes)
 	{
 		ctx.Response.StatusCode = status;
-		ctx.Response.ContentType = contentType;
 		ctx.Response.ContentLength64 = bytes.Length;
 		ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
 		ctx.Response.Close();

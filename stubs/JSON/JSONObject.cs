@@ -9,7 +9,7 @@ public class JSONObject
 {
 	static readonly JsonSerializerOptions Relaxed = new JsonSerializerOptions { Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
-	public enum Type { NULL, STRING, NUMBER, OBJECT, ARRAY, BOOL, BAKED }
+	public enum Type { NULL, STRING, NUMBER, OBJECT, ARRAY, BOOL }
 
 	public Type type = Type.NULL;
 	public List<JSONObject> list;
@@ -24,13 +24,10 @@ public class JSONObject
 	public JSONObject(Type t) { type = t; if (t == Type.OBJECT || t == Type.ARRAY) { list = new List<JSONObject>(); keys = new List<string>(); } }
 	public JSONObject(JSONObject[] objs) : this(Type.ARRAY) { list.AddRange(objs); }
 
-	public static JSONObject Create() { return new JSONObject(); }
 	public static JSONObject Create(Type t) { return new JSONObject(t); }
 	public static JSONObject Create(bool val) { return new JSONObject { type = Type.BOOL, b = val }; }
-	public static JSONObject Create(float val) { return new JSONObject { type = Type.NUMBER, n = val, i = (long)val }; }
 	public static JSONObject Create(double val) { return new JSONObject { type = Type.NUMBER, n = val, i = (long)val }; }
 	public static JSONObject Create(long val) { return new JSONObject { type = Type.NUMBER, n = val, i = val, useInt = true }; }
-	public static JSONObject Create(int val) { return Create((long)val); }
 	public static JSONObject CreateStringObject(string val) { return new JSONObject { type = Type.STRING, str = val }; }
 
 	public static JSONObject Create(string json)
@@ -61,9 +58,6 @@ public class JSONObject
 	public bool IsString => type == Type.STRING;
 	public bool IsNumber => type == Type.NUMBER;
 	public bool IsBool => type == Type.BOOL;
-	public bool IsObject => type == Type.OBJECT;
-	public bool IsArray => type == Type.ARRAY;
-	public float f => (float)n;
 	public int Count => list == null ? -1 : list.Count;
 
 	public void Add(JSONObject obj)
@@ -88,37 +82,17 @@ public class JSONObject
 	}
 	public void AddField(string name, string val) { AddField(name, CreateStringObject(val)); }
 	public void AddField(string name, bool val) { AddField(name, Create(val)); }
-	public void AddField(string name, int val) { AddField(name, Create(val)); }
 	public void AddField(string name, long val) { AddField(name, Create(val)); }
 	public void AddField(string name, float val) { AddField(name, Create(val)); }
-	public void AddField(string name, double val) { AddField(name, Create(val)); }
 
-	public void SetField(string name, JSONObject obj)
+	public JSONObject GetField(string name)
 	{
-		if (HasField(name)) { list[keys.IndexOf(name)] = obj; } else AddField(name, obj);
+		var k = type == Type.OBJECT ? keys.IndexOf(name) : -1;
+		return k < 0 ? null : list[k];
 	}
 
-	public void RemoveField(string name)
-	{
-		if (!HasField(name)) return;
-		int k = keys.IndexOf(name);
-		keys.RemoveAt(k);
-		list.RemoveAt(k);
-	}
-
-	public bool HasField(string name) { return type == Type.OBJECT && keys.Contains(name); }
-	public JSONObject GetField(string name) { return HasField(name) ? list[keys.IndexOf(name)] : null; }
-
-	public JSONObject this[int index]
-	{
-		get { return list != null && index < list.Count ? list[index] : null; }
-		set { list[index] = value; }
-	}
-	public JSONObject this[string name]
-	{
-		get { return GetField(name); }
-		set { SetField(name, value); }
-	}
+	public JSONObject this[int index] => list[index];
+	public JSONObject this[string name] => GetField(name);
 
 	public override string ToString()
 	{

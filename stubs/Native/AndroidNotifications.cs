@@ -9,7 +9,7 @@ namespace Area730.Notifications
 	public class Notification
 	{
 		public int Id;
-		public string Title, Body, SmallIcon, LargeIcon, Ticker;
+		public string Title, Body;
 		public TimeSpan Delay;
 		public override string ToString() { return "#" + Id + " \"" + Title + "\" \"" + Body + "\" in " + Delay; }
 	}
@@ -18,9 +18,9 @@ namespace Area730.Notifications
 	{
 		readonly Notification n;
 		public NotificationBuilder(int id, string title, string body) { n = new Notification { Id = id, Title = title, Body = body }; }
-		public NotificationBuilder setSmallIcon(string icon) { n.SmallIcon = icon; return this; }
-		public NotificationBuilder setLargeIcon(string icon) { n.LargeIcon = icon; return this; }
-		public NotificationBuilder setTicker(string ticker) { n.Ticker = ticker; return this; }
+		public NotificationBuilder setSmallIcon(string icon) { return this; }
+		public NotificationBuilder setLargeIcon(string icon) { return this; }
+		public NotificationBuilder setTicker(string ticker) { return this; }
 		public NotificationBuilder setDelay(TimeSpan delay) { n.Delay = delay; return this; }
 		public Notification build() { return n; }
 	}

@@ -1,5 +1,5 @@
 // Stand-in for the native message popup plugin (MNPopup): Show prints the dialog and keeps it in MNPopup.Shown (stand-in only);
-// a test presses a button with Press(title) or dismisses it with Dismiss().
+// a test presses a button with Press(title). Nothing dismisses it.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -12,12 +12,11 @@ public class MNPopup
 
 	public readonly string title, message;
 	readonly List<KeyValuePair<string, Action>> actions = new List<KeyValuePair<string, Action>>();
-	MNPopupAction dismiss;
 
 	public MNPopup(string title, string message) { this.title = title; this.message = message; }
 
 	public void AddAction(string buttonTitle, Action action) { actions.Add(new KeyValuePair<string, Action>(buttonTitle, action)); }
-	public void AddDismissListener(MNPopupAction action) { dismiss = action; }
+	public void AddDismissListener(MNPopupAction action) { }
 
 	public void Show()
 	{
@@ -30,12 +29,5 @@ public class MNPopup
 	{
 		Shown.Remove(this);
 		actions.Find(a => a.Key == buttonTitle).Value();
-	}
-
-	/// <summary>Stand-in only: the player dismisses the dialog.</summary>
-	public void Dismiss()
-	{
-		Shown.Remove(this);
-		if (dismiss != null) dismiss();
 	}
 }

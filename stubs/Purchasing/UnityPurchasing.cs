@@ -5,15 +5,14 @@ using System.Linq;
 
 namespace UnityEngine.Purchasing
 {
-	public enum ProductType { Consumable, NonConsumable, Subscription }
-	public enum PurchaseProcessingResult { Complete, Pending }
-	public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
-	public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+	public enum ProductType { Consumable, NonConsumable }
+	public enum PurchaseProcessingResult { Complete }
+	public enum PurchaseFailureReason { UserCancelled, PaymentDeclined }
+	public enum InitializationFailureReason { PurchasingUnavailable }
 
 	public interface IStoreListener
 	{
 		void OnInitialized(IStoreController controller, IExtensionProvider extensions);
-		void OnInitializeFailed(InitializationFailureReason error);
 		PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e);
 		void OnPurchaseFailed(Product product, PurchaseFailureReason reason);
 	}
@@ -46,30 +45,27 @@ namespace UnityEngine.Purchasing
 		public string localizedPriceString { get; }
 		public string localizedTitle { get; }
 		public string localizedDescription { get; }
-		public string isoCurrencyCode { get; }
 		public decimal localizedPrice { get; }
-		public ProductMetadata(string priceString, string title, string description, string currencyCode, decimal localizedPrice)
+		public ProductMetadata(string priceString, string title, string description, decimal localizedPrice)
 		{
-			localizedPriceString = priceString; localizedTitle = title; localizedDescription = description; isoCurrencyCode = currencyCode; this.localizedPrice = localizedPrice;
+			localizedPriceString = priceString; localizedTitle = title; localizedDescription = description; this.localizedPrice = localizedPrice;
 		}
 	}
 
 	public class Product
 	{
 		public ProductDefinition definition { get; }
-		public ProductMetadata metadata { get; internal set; }
-		public string receipt { get; internal set; }
+		public ProductMetadata metadata { get; }
 		public string transactionID { get; internal set; }
-		public bool hasReceipt => receipt != null;
+		public bool hasReceipt => transactionID != null;
 		internal Product(ProductDefinition definition, ProductMetadata metadata) { this.definition = definition; this.metadata = metadata; }
 	}
 
 	public class ProductCollection
 	{
-		readonly List<Product> list;
-		internal ProductCollection(IEnumerable<Product> products) { list = products.ToList(); }
-		public Product[] all => list.ToArray();
-		public Product WithID(string id) { return list.FirstOrDefault(p => p.definition.id == id); }
+		public Product[] all { get; }
+		internal ProductCollection(IEnumerable<Product> products) { all = products.ToArray(); }
+		public Product WithID(string id) { return all.First(p => p.definition.id == id); }
 	}
 
 	public class PurchaseEventArgs
@@ -81,7 +77,7 @@ namespace UnityEngine.Purchasing
 	public class ConfigurationBuilder
 	{
 		internal readonly List<ProductDefinition> definitions = new List<ProductDefinition>();
-		public static ConfigurationBuilder Instance(IPurchasingModule first, params IPurchasingModule[] rest) { return new ConfigurationBuilder(); }
+		public static ConfigurationBuilder Instance(IPurchasingModule module) { return new ConfigurationBuilder(); }
 		public ConfigurationBuilder AddProduct(string id, ProductType type) { definitions.Add(new ProductDefinition(id, type)); return this; }
 	}
 
@@ -91,7 +87,7 @@ namespace UnityEngine.Purchasing
 		{
 			var store = new FakeStore(listener, builder.definitions);
 			Debug.Log("[UnityPurchasing] Initialize " + builder.definitions.Count + " products");
-			StandInFrames.Next(() => listener.OnInitialized(store, store));
+			UniRx.FrameLoop.AfterFrames(0, () => listener.OnInitialized(store, store));
 		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for UniRx's BooleanDisposable (Rx operators handed to System.Reactive)
+// Stand-in for UniRx's BooleanDisposable: disposing it does nothing.
 using System;
 
 namespace UniRx

@@ -1,4 +1,4 @@
-// Stand-in for UniRx's CompositeDisposable (Rx operators handed to System.Reactive)
+// Stand-in for UniRx's CompositeDisposable
 using System;
 using System.Collections.Generic;
 
@@ -7,21 +7,14 @@ namespace UniRx
 	public sealed class CompositeDisposable : IDisposable
 	{
 		readonly List<IDisposable> items;
-		bool disposed;
 
 		public CompositeDisposable(params IDisposable[] disposables) { items = new List<IDisposable>(disposables); }
 
-		public void Add(IDisposable item)
-		{
-			if (disposed) item.Dispose(); else items.Add(item);
-		}
-
 		public void Dispose()
 		{
-			if (disposed) return;
-			disposed = true;
-			foreach (var d in items) d.Dispose();
+			var all = items.ToArray();
 			items.Clear();
+			foreach (var d in all) d.Dispose();
 		}
 	}
 }

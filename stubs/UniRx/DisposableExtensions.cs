@@ -1,4 +1,4 @@
-// Stand-in for UniRx's DisposableExtensions.AddTo (Rx operators handed to System.Reactive)
+// Stand-in for UniRx's DisposableExtensions.AddTo
 using System;
 using UnityEngine;
 using UniRx.Triggers;

@@ -1,4 +1,4 @@
-// Stand-in for UniRx's FrameCountType (Rx operators handed to System.Reactive); frames are PlayerLoop frames
+// Stand-in for UniRx's FrameCountType; frames are PlayerLoop frames
 namespace UniRx
 {
 	public enum FrameCountType

@@ -1,4 +1,4 @@
-// Stand-in for UniRx's MainThreadDispatcher and main-thread scheduler (Rx operators handed to System.Reactive)
+// Stand-in for UniRx's MainThreadDispatcher and main-thread scheduler
 using System;
 using System.Collections.Generic;
 using System.Reactive.Concurrency;

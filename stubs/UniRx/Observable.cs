@@ -81,7 +81,7 @@ namespace UniRx
 			return Rx.Create<Unit>(o => FrameLoop.AfterFrames(1, () => { o.OnNext(Unit.Default); o.OnCompleted(); }));
 		}
 
-		public static IObservable<T> DelayFrame<T>(this IObservable<T> source, int frameCount, FrameCountType frameCountType = FrameCountType.Update)
+		public static IObservable<T> DelayFrame<T>(this IObservable<T> source, int frameCount)
 		{
 			return Rx.Create<T>(o => {
 				var pending = new System.Reactive.Disposables.CompositeDisposable();
@@ -96,7 +96,7 @@ namespace UniRx
 		}
 
 		// Sends the latest value once frameCount frames pass without a new one.
-		public static IObservable<T> ThrottleFrame<T>(this IObservable<T> source, int frameCount, FrameCountType frameCountType = FrameCountType.Update)
+		public static IObservable<T> ThrottleFrame<T>(this IObservable<T> source, int frameCount)
 		{
 			return Rx.Create<T>(o => {
 				var timer = new SerialDisposable();
@@ -154,8 +154,6 @@ namespace UniRx
 		public static IObservable<T> DistinctUntilChanged<T, TKey>(this IObservable<T> source, Func<T, TKey> keySelector) { return Rx.DistinctUntilChanged(source, keySelector); }
 
 		public static IObservable<T> Skip<T>(this IObservable<T> source, int count) { return Rx.Skip(source, count); }
-
-		public static IObservable<T> SkipWhile<T>(this IObservable<T> source, Func<T, bool> predicate) { return Rx.SkipWhile(source, predicate); }
 
 		public static IObservable<T> Take<T>(this IObservable<T> source, int count) { return Rx.Take(source, count); }
 

@@ -1,6 +1,5 @@
-// Stand-in for UniRx.Triggers (Rx operators handed to System.Reactive): trigger components raise streams from Unity messages
+// Stand-in for UniRx.Triggers: trigger components raise streams from Unity messages
 using System;
-using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -8,75 +7,65 @@ namespace UniRx.Triggers
 {
 	public static class ObservableTriggerExtensions
 	{
-		// Streams live outside the components, so a cloned trigger starts with none.
-		static readonly ConditionalWeakTable<MonoBehaviour, object> streams = new ConditionalWeakTable<MonoBehaviour, object>();
-
-		internal static Subject<T> Stream<T>(MonoBehaviour trigger) { return (Subject<T>)streams.GetValue(trigger, _ => new Subject<T>()); }
-
-		internal static void Raise<T>(MonoBehaviour trigger, T value)
-		{
-			object s;
-			if (streams.TryGetValue(trigger, out s)) ((Subject<T>)s).OnNext(value);
-		}
-
-		internal static T Trigger<T>(GameObject gameObject) where T : MonoBehaviour, new()
+		internal static T Trigger<T>(GameObject gameObject) where T : MonoBehaviour
 		{
 			var t = gameObject.GetComponent<T>();
 			return t != null ? t : gameObject.AddComponent<T>();
 		}
 
-		public static IObservable<Unit> OnEnableAsObservable(this GameObject gameObject) { return Stream<Unit>(Trigger<ObservableEnableTrigger>(gameObject)); }
+		public static IObservable<Unit> OnEnableAsObservable(this GameObject gameObject) { return Trigger<ObservableEnableTrigger>(gameObject).stream; }
 
-		public static IObservable<Unit> OnDisableAsObservable(this GameObject gameObject) { return Stream<Unit>(Trigger<ObservableDisableTrigger>(gameObject)); }
+		public static IObservable<Unit> OnDisableAsObservable(this GameObject gameObject) { return Trigger<ObservableDisableTrigger>(gameObject).stream; }
 
-		public static IObservable<PointerEventData> OnPointerDownAsObservable(this Component component) { return Stream<PointerEventData>(Trigger<ObservablePointerDownTrigger>(component.gameObject)); }
+		public static IObservable<PointerEventData> OnPointerDownAsObservable(this Component component) { return Trigger<ObservablePointerDownTrigger>(component.gameObject).stream; }
 
-		public static IObservable<PointerEventData> OnPointerUpAsObservable(this Component component) { return Stream<PointerEventData>(Trigger<ObservablePointerUpTrigger>(component.gameObject)); }
+		public static IObservable<PointerEventData> OnPointerUpAsObservable(this Component component) { return Trigger<ObservablePointerUpTrigger>(component.gameObject).stream; }
 	}
 
 	public class ObservableEnableTrigger : MonoBehaviour
 	{
-		void OnEnable() { ObservableTriggerExtensions.Raise(this, Unit.Default); }
+		internal readonly Subject<Unit> stream = new Subject<Unit>();
+		void OnEnable() { stream.OnNext(Unit.Default); }
 	}
 
 	public class ObservableDisableTrigger : MonoBehaviour
 	{
-		void OnDisable() { ObservableTriggerExtensions.Raise(this, Unit.Default); }
+		internal readonly Subject<Unit> stream = new Subject<Unit>();
+		void OnDisable() { stream.OnNext(Unit.Default); }
 	}
 
 	public class ObservablePointerDownTrigger : MonoBehaviour, IPointerDownHandler
 	{
-		void IPointerDownHandler.OnPointerDown(PointerEventData eventData) { ObservableTriggerExtensions.Raise(this, eventData); }
+		internal readonly Subject<PointerEventData> stream = new Subject<PointerEventData>();
+		void IPointerDownHandler.OnPointerDown(PointerEventData eventData) { stream.OnNext(eventData); }
 	}
 
 	public class ObservablePointerUpTrigger : MonoBehaviour, IPointerUpHandler
 	{
-		void IPointerUpHandler.OnPointerUp(PointerEventData eventData) { ObservableTriggerExtensions.Raise(this, eventData); }
+		internal readonly Subject<PointerEventData> stream = new Subject<PointerEventData>();
+		void IPointerUpHandler.OnPointerUp(PointerEventData eventData) { stream.OnNext(eventData); }
 	}
 
 	public class ObservableDestroyTrigger : MonoBehaviour
 	{
+		readonly Subject<Unit> stream = new Subject<Unit>();
 		bool destroyed;
 
 		internal static ObservableDestroyTrigger Of(GameObject gameObject) { return ObservableTriggerExtensions.Trigger<ObservableDestroyTrigger>(gameObject); }
 
-		internal IObservable<Unit> OnDestroyAsObservable()
-		{
-			return Observable.Defer(() => destroyed ? Observable.Return(Unit.Default) : ObservableTriggerExtensions.Stream<Unit>(this));
-		}
+		internal IObservable<Unit> OnDestroyAsObservable() { return Observable.Defer(() => destroyed ? Observable.Return(Unit.Default) : stream); }
 
 		internal void Add(IDisposable disposable)
 		{
 			if (destroyed) disposable.Dispose();
-			else ObservableTriggerExtensions.Stream<Unit>(this).Subscribe(_ => disposable.Dispose());
+			else stream.Subscribe(_ => disposable.Dispose());
 		}
 
 		void OnDestroy()
 		{
 			destroyed = true;
-			var s = ObservableTriggerExtensions.Stream<Unit>(this);
-			s.OnNext(Unit.Default);
-			s.OnCompleted();
+			stream.OnNext(Unit.Default);
+			stream.OnCompleted();
 		}
 	}
 }

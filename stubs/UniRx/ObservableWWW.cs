@@ -1,4 +1,4 @@
-// Stand-in for UniRx's ObservableWWW (Rx operators handed to System.Reactive): real HTTP through HttpClient, answered inside PlayerLoop.Updated
+// Stand-in for UniRx's ObservableWWW: real HTTP through HttpClient, answered inside PlayerLoop.Updated
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -42,7 +42,7 @@ namespace UniRx
 					poll.Dispose();
 					var www = task.Status == TaskStatus.RanToCompletion ? task.Result : new WWW(url, new byte[0], task.Exception.GetBaseException().Message);
 					if (www.error != null) {
-						o.OnError(new WWWErrorException(www));
+						o.OnError(new Exception(www.error + " (" + www.url + ")"));
 					} else {
 						o.OnNext(www);
 						o.OnCompleted();
@@ -66,10 +66,5 @@ namespace UniRx
 				return new WWW(url, bytes, response.IsSuccessStatusCode ? null : (int)response.StatusCode + " " + response.ReasonPhrase);
 			}
 		}
-	}
-
-	public class WWWErrorException : Exception
-	{
-		public WWWErrorException(WWW www) : base(www.error + " (" + www.url + ")") { }
 	}
 }

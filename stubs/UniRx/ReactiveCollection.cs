@@ -1,4 +1,4 @@
-// Stand-in for UniRx's ReactiveCollection<T> (Rx operators handed to System.Reactive)
+// Stand-in for UniRx's ReactiveCollection<T>
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

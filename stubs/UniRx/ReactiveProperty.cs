@@ -1,18 +1,12 @@
-// Stand-in for UniRx's ReactiveProperty family (Rx operators handed to System.Reactive)
+// Stand-in for UniRx's ReactiveProperty family
 using System;
 using System.Collections.Generic;
 
 namespace UniRx
 {
-	public interface IReadOnlyReactiveProperty<T> : IObservable<T>
+	public interface IReactiveProperty<T> : IObservable<T>
 	{
-		T Value { get; }
-		bool HasValue { get; }
-	}
-
-	public interface IReactiveProperty<T> : IReadOnlyReactiveProperty<T>
-	{
-		new T Value { get; set; }
+		T Value { get; set; }
 	}
 
 	// Emits its value to each new subscriber, then every change; equal values are not re-sent.

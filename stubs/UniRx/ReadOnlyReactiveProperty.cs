@@ -1,4 +1,4 @@
-// Stand-in for UniRx's ReadOnlyReactiveProperty<T> (Rx operators handed to System.Reactive)
+// Stand-in for UniRx's ReadOnlyReactiveProperty<T>
 using System;
 using System.Collections.Generic;
 
@@ -6,7 +6,7 @@ namespace UniRx
 {
 	// Subscribes to its source at once. Emits its value (if it has one) to each new subscriber, then what
 	// the source sends (equal values dropped unless sequential); passes on the source's end.
-	public class ReadOnlyReactiveProperty<T> : IReadOnlyReactiveProperty<T>
+	public class ReadOnlyReactiveProperty<T> : IObservable<T>
 	{
 		T value;
 		bool hasValue;
@@ -19,13 +19,7 @@ namespace UniRx
 			source.Subscribe(Set, subject.OnError, subject.OnCompleted);
 		}
 
-		public ReadOnlyReactiveProperty(IObservable<T> source, T initialValue, bool distinctUntilChanged = true)
-		{
-			value = initialValue;
-			hasValue = true;
-			distinct = distinctUntilChanged;
-			source.Subscribe(Set, subject.OnError, subject.OnCompleted);
-		}
+		public ReadOnlyReactiveProperty(IObservable<T> source, T initialValue) : this(source.StartWith(initialValue)) { }
 
 		void Set(T x)
 		{

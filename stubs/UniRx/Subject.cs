@@ -1,4 +1,4 @@
-// Stand-in for UniRx's Subject<T> (Rx operators handed to System.Reactive)
+// Stand-in for UniRx's Subject<T>
 using System;
 using System.Reactive.Disposables;
 

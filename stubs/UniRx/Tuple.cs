@@ -1,4 +1,4 @@
-// Stand-in for UniRx's Tuple<T1, T2> (Rx operators handed to System.Reactive); no non-generic Tuple, so System.Tuple.Create stays unambiguous
+// Stand-in for UniRx's Tuple<T1, T2>; no non-generic Tuple, so System.Tuple.Create stays unambiguous
 using System;
 
 namespace UniRx

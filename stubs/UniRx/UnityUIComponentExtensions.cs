@@ -1,4 +1,4 @@
-// Stand-in for UniRx's UnityUIComponentExtensions (Rx operators handed to System.Reactive)
+// Stand-in for UniRx's UnityUIComponentExtensions
 using System;
 using System.Reactive.Disposables;
 using UnityEngine.Events;

@@ -1,45 +1,22 @@
-// Stand-in for Unity's AnimationCurve and Keyframe (not the real engine): cubic Hermite between keys, clamped outside them.
+// Stand-in for Unity's AnimationCurve (not the real engine): the game only builds Linear curves, a straight line
+// between two keys, clamped outside them.
 using System;
-using System.Linq;
 
 namespace UnityEngine
 {
 	[Serializable]
-	public struct Keyframe
-	{
-		public float time, value, inTangent, outTangent;
-		public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
-		public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
-	}
-
-	[Serializable]
 	public class AnimationCurve
 	{
-		[SerializeField] Keyframe[] m_Keys;
-
-		public AnimationCurve(params Keyframe[] keys) { m_Keys = keys.OrderBy(k => k.time).ToArray(); }
-		public AnimationCurve() : this(new Keyframe[0]) { }
-
-		public Keyframe[] keys { get { return (Keyframe[])m_Keys.Clone(); } set { m_Keys = value.OrderBy(k => k.time).ToArray(); } }
+		[SerializeField] float m_TimeStart, m_ValueStart, m_TimeEnd, m_ValueEnd;
 
 		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
 		{
-			var slope = (valueEnd - valueStart) / (timeEnd - timeStart);
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
+			return new AnimationCurve { m_TimeStart = timeStart, m_ValueStart = valueStart, m_TimeEnd = timeEnd, m_ValueEnd = valueEnd };
 		}
 
 		public float Evaluate(float time)
 		{
-			if (m_Keys.Length == 0) return 0f;
-			if (time <= m_Keys[0].time) return m_Keys[0].value;
-			var last = m_Keys[m_Keys.Length - 1];
-			if (time >= last.time) return last.value;
-			int i = 1;
-			while (m_Keys[i].time < time) i++;
-			Keyframe k0 = m_Keys[i - 1], k1 = m_Keys[i];
-			float dt = k1.time - k0.time, s = (time - k0.time) / dt, s2 = s * s, s3 = s2 * s;
-			return (2 * s3 - 3 * s2 + 1) * k0.value + (s3 - 2 * s2 + s) * dt * k0.outTangent
-				+ (-2 * s3 + 3 * s2) * k1.value + (s3 - s2) * dt * k1.inTangent;
+			return m_ValueStart + (m_ValueEnd - m_ValueStart) * Mathf.Clamp01((time - m_TimeStart) / (m_TimeEnd - m_TimeStart));
 		}
 	}
 }

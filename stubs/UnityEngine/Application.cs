@@ -1,4 +1,4 @@
-// Stand-in for Unity's Application (not the real engine). Platform, version, paths and reachability can be set by tests.
+// Stand-in for Unity's Application (not the real engine). Platform, persistentDataPath and reachability can be set by tests.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -6,11 +6,11 @@ using System.Runtime.InteropServices;
 
 namespace UnityEngine
 {
-	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer, LinuxEditor, WebGLPlayer, tvOS }
+	public enum RuntimePlatform { OSXPlayer, WindowsPlayer, IPhonePlayer, Android, LinuxPlayer, WebGLPlayer, tvOS }
 
 	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
-	public enum LogType { Error, Assert, Warning, Log, Exception }
+	public enum LogType { Error, Log, Exception }
 
 	public static class Application
 	{
@@ -20,9 +20,9 @@ namespace UnityEngine
 		public static RuntimePlatform platform { get; set; } =
 			RuntimeInformation.IsOSPlatform(OSPlatform.Windows) ? RuntimePlatform.WindowsPlayer :
 			RuntimeInformation.IsOSPlatform(OSPlatform.OSX) ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
-		public static string version { get; set; } = "1.0";
+		public static string version { get { return "1.0"; } }
 		// As a standalone player's "<program>_Data" folder, next to the program.
-		public static string dataPath { get; set; } = AppContext.BaseDirectory.Replace('\\', '/').TrimEnd('/') + "/Program_Data";
+		public static string dataPath { get; } = AppContext.BaseDirectory.Replace('\\', '/').TrimEnd('/') + "/Program_Data";
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static int targetFrameRate { get; set; } = -1;
 		public static bool genuineCheckAvailable { get { return false; } }
@@ -58,10 +58,6 @@ namespace UnityEngine
 			else PlayerLoop.Quit();
 		}
 
-		internal static void RaiseLog(string condition, string stackTrace, LogType type)
-		{
-			try { logMessageReceived?.Invoke(condition, stackTrace, type); }
-			catch (Exception e) { Console.Error.WriteLine("logMessageReceived handler failed: " + e); }
-		}
+		internal static void RaiseLog(string condition, string stackTrace, LogType type) { logMessageReceived?.Invoke(condition, stackTrace, type); }
 	}
 }

@@ -18,14 +18,12 @@ namespace UnityEngine
 		public TooltipAttribute(string tooltip) { }
 	}
 
-	// AddComponent adds the required components first when they are missing.
+	// AddComponent adds the required component first when it is missing.
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
 	public sealed class RequireComponent : Attribute
 	{
-		public Type m_Type0, m_Type1, m_Type2;
+		public Type m_Type0;
 		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) { m_Type1 = requiredComponent2; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) : this(requiredComponent, requiredComponent2) { m_Type2 = requiredComponent3; }
 	}
 
 	// Orders the Awake/OnEnable calls when a scene is loaded (lower first).
@@ -37,6 +35,7 @@ namespace UnityEngine
 	}
 }
 
+// Only so that `using UnityEngine.Serialization;` (AndroidBackButtonMailbox) finds the namespace.
 namespace UnityEngine.Serialization
 {
 	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]

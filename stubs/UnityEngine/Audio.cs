@@ -21,7 +21,7 @@ namespace UnityEngine
 		void OnEnable() { if (playOnAwake) Play(); }
 	}
 
-	public class AudioListener : Behaviour
+	public static class AudioListener
 	{
 		public static bool pause;
 	}

@@ -1,5 +1,5 @@
 // Stand-in for Unity's Camera and ParticleSystem (not the real engine). Camera.main is the first enabled camera on an
-// object tagged "MainCamera"; viewport points are world points relative to the camera.
+// object tagged "MainCamera"; viewport points are world points relative to the camera. ParticleSystem draws nothing.
 using System.Linq;
 
 namespace UnityEngine
@@ -17,8 +17,6 @@ namespace UnityEngine
 
 	public class ParticleSystem : Component
 	{
-		// Stand-in: the particles emitted so far.
-		public int emitted { get; private set; }
-		public void Emit(int count) { emitted += count; }
+		public void Emit(int count) { }
 	}
 }

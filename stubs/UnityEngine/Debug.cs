@@ -9,8 +9,6 @@ namespace UnityEngine
 		public static bool isDebugBuild { get; set; }
 
 		public static void Log(object message) { Write(LogType.Log, message); }
-		public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
-		public static void LogWarning(object message) { Write(LogType.Warning, message); }
 		public static void LogError(object message) { Write(LogType.Error, message); }
 
 		public static void LogException(Exception exception)
@@ -23,7 +21,6 @@ namespace UnityEngine
 		{
 			var text = message == null ? "Null" : message.ToString();
 			if (type == LogType.Log) Console.WriteLine(text);
-			else if (type == LogType.Warning) Console.WriteLine("Warning: " + text);
 			else Console.Error.WriteLine("Error: " + text);
 			Application.RaiseLog(text, type == LogType.Log ? "" : Environment.StackTrace, type);
 		}

@@ -12,7 +12,6 @@ namespace UnityEngine
 		internal bool m_Active = true, m_IsPrefab, m_DontDestroy, m_Dying;
 		public string tag = "Untagged";
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, false) { }
 
 		// A prefab object (prefab = true) is outside the scene and gets no lifecycle calls.
@@ -44,13 +43,7 @@ namespace UnityEngine
 		public Component AddComponent(Type type)
 		{
 			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (var req in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-					if (req != null && GetComponent(req) == null && !req.IsAbstract) AddComponent(req);
-			if (typeof(Transform).IsAssignableFrom(type))
-			{
-				if (type == typeof(RectTransform) && !(m_Transform is RectTransform)) m_Transform.ReplaceWith(new RectTransform());
-				return m_Transform;
-			}
+				if (GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
 			var c = (Component)Activator.CreateInstance(type, true);
 			Attach(c);
 			(c as Behaviour)?.UpdateState();
@@ -75,6 +68,5 @@ namespace UnityEngine
 			list.AddRange(go.m_Components.OfType<T>());
 			foreach (var child in go.m_Transform.m_Children) Collect(child.gameObject, includeInactive, list);
 		}
-
 	}
 }

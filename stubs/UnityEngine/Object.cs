@@ -9,18 +9,14 @@ namespace UnityEngine
 		public virtual string name { get { return m_Name; } set { m_Name = value; } }
 
 		static bool IsNull(Object o) { return (object)o == null || o.m_Destroyed; }
-		public static implicit operator bool(Object o) { return !IsNull(o); }
 		public static bool operator ==(Object a, Object b) { return (object)a == null || (object)b == null ? IsNull(a) && IsNull(b) : ReferenceEquals(a, b); }
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
 		public override bool Equals(object other) { return ReferenceEquals(this, other); }
 		public override int GetHashCode() { return base.GetHashCode(); }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
-		internal Object ShallowCopy() { return (Object)MemberwiseClone(); }
 
-		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null, null, null); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Cloner.Clone(original, parent, null, null); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Cloner.Clone(original, null, position, rotation); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Cloner.Clone(original, parent, position, rotation); }
+		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null); }
+		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Cloner.Clone(original, parent); }
 
 		// Takes effect at the end of the current (or next) frame, or t seconds later.
 		public static void Destroy(Object obj, float t = 0f) { PlayerLoop.QueueDestroy(obj, t); }
@@ -31,6 +27,5 @@ namespace UnityEngine
 			var go = target as GameObject ?? ((Component)target).gameObject;
 			go.transform.root.gameObject.m_DontDestroy = true;
 		}
-
 	}
 }

@@ -15,7 +15,6 @@ namespace UnityEngine
 		// Raised once per frame after all Updates and coroutines.
 		public static event Action Updated;
 		public static event Action<bool> Paused;
-		public static event Action Quitting;
 		public static event Action Resetting;
 
 		// True once Quit ran (directly or through Application.Quit); RunRealTime stops then.
@@ -43,8 +42,7 @@ namespace UnityEngine
 					{
 						if (!b.m_EnabledCalled || b.m_Started) continue;
 						b.m_Started = again = true;
-						var r = Send(b, "Start") as IEnumerator;
-						if (r != null) b.StartCoroutine(r);
+						Send(b, "Start");
 					}
 				}
 				foreach (var b in Live().OfType<MonoBehaviour>())
@@ -95,7 +93,6 @@ namespace UnityEngine
 		{
 			HasQuit = true;
 			foreach (var b in Live().Where(b => b.gameObject.activeInHierarchy)) Send(b, "OnApplicationQuit");
-			Raise(Quitting);
 		}
 
 		// Raises Resetting, destroys every object (DontDestroyOnLoad ones too) and starts time again from zero.
@@ -209,23 +206,14 @@ namespace UnityEngine
 			return c;
 		}
 
-		internal static void StopCoroutines(MonoBehaviour owner)
-		{
-			foreach (var c in s_Coroutines) if (c.m_Owner == owner) c.m_Done = true;
-		}
-
-		// Runs a coroutine until it waits: null (one frame), WaitForSeconds, a CustomYieldInstruction such as WaitUntil,
-		// another Coroutine, or a nested IEnumerator. It ends when its object is destroyed or deactivated.
+		// Runs a coroutine until it yields a value that is no IEnumerator, which waits a frame; a yielded IEnumerator
+		// (WaitUntil too) runs nested. It ends when its object is destroyed or deactivated.
 		static void Step(Coroutine c)
 		{
 			c.m_Frame = Time.frameCount;
 			while (!c.m_Done)
 			{
 				if (c.m_Owner.m_Destroyed || !c.m_Owner.gameObject.activeInHierarchy) { c.m_Done = true; return; }
-				var waitFor = c.m_Wait as Coroutine;
-				if (waitFor != null && !waitFor.m_Done) return;
-				if (c.m_Wait is WaitForSeconds && Time.time < c.m_Until) return;
-				c.m_Wait = null;
 				var top = c.m_Stack.Peek();
 				bool more;
 				try { more = top.MoveNext(); }
@@ -236,13 +224,9 @@ namespace UnityEngine
 					if (c.m_Stack.Count == 0) c.m_Done = true;
 					continue;
 				}
-				var y = top.Current;
-				var nested = y as IEnumerator;
-				if (nested != null) { c.m_Stack.Push(nested); continue; }
-				c.m_Wait = y;
-				var seconds = y as WaitForSeconds;
-				if (seconds != null) c.m_Until = Time.time + seconds.m_Seconds;
-				if (!(y is Coroutine)) return;
+				var nested = top.Current as IEnumerator;
+				if (nested == null) return;
+				c.m_Stack.Push(nested);
 			}
 		}
 	}

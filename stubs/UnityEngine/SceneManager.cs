@@ -7,8 +7,6 @@ namespace UnityEngine.SceneManagement
 {
 	public struct Scene
 	{
-		internal Scene(string name) { this.name = name; }
-		public string name { get; private set; }
 		// The scene's root objects, inactive ones too, not those kept with DontDestroyOnLoad.
 		public GameObject[] GetRootGameObjects() { return PlayerLoop.Roots().Where(g => !g.m_DontDestroy).ToArray(); }
 	}
@@ -16,12 +14,11 @@ namespace UnityEngine.SceneManagement
 	public static class SceneManager
 	{
 		static readonly Dictionary<string, Action> s_Setups = new Dictionary<string, Action>();
-		static Scene s_Active = new Scene("");
 
 		// Stand-in: setup builds the scene's objects; their Awake/OnEnable run after it returns, as in a scene load.
 		public static void Register(string name, Action setup) { s_Setups[name] = setup; }
 
-		public static Scene GetActiveScene() { return s_Active; }
+		public static Scene GetActiveScene() { return new Scene(); }
 
 		// Destroys the scene's objects (not DontDestroyOnLoad ones) and runs the set-up; at the end of the frame when
 		// called during one.
@@ -35,8 +32,7 @@ namespace UnityEngine.SceneManagement
 		{
 			Action setup;
 			if (!s_Setups.TryGetValue(sceneName, out setup)) { Debug.LogError("Scene '" + sceneName + "' couldn't be loaded: not registered with SceneManager.Register"); return; }
-			foreach (var go in s_Active.GetRootGameObjects()) PlayerLoop.DestroyNow(go);
-			s_Active = new Scene(sceneName);
+			foreach (var go in GetActiveScene().GetRootGameObjects()) PlayerLoop.DestroyNow(go);
 			PlayerLoop.s_Loading = true;
 			try { setup(); }
 			finally { PlayerLoop.s_Loading = false; }

@@ -5,24 +5,17 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-	[RequireComponent(typeof(RectTransform))]
-	public abstract class Graphic : MonoBehaviour
-	{
-		public Color color = Color.white;
-	}
-
-	public class Text : Graphic
+	public class Text : MonoBehaviour
 	{
 		public string text = "";
 	}
 
-	public class Image : Graphic
+	public class Image : MonoBehaviour
 	{
 		public Sprite sprite;
 		public float fillAmount = 1f;
 	}
 
-	[RequireComponent(typeof(RectTransform))]
 	public class Selectable : MonoBehaviour
 	{
 		public bool interactable = true;
@@ -37,35 +30,18 @@ namespace UnityEngine.UI
 		public void OnPointerClick(PointerEventData eventData) { if (isActiveAndEnabled && interactable) onClick.Invoke(); }
 	}
 
-	public class Toggle : Selectable, IPointerClickHandler
+	public class Toggle : Selectable
 	{
-		[Serializable] public class ToggleEvent : UnityEvent<bool> { }
-		public ToggleEvent onValueChanged = new ToggleEvent();
-		[SerializeField] bool m_IsOn;
-
-		public bool isOn
-		{
-			get { return m_IsOn; }
-			set { if (m_IsOn == value) return; m_IsOn = value; onValueChanged.Invoke(value); }
-		}
-
-		public void OnPointerClick(PointerEventData eventData) { if (isActiveAndEnabled && interactable) isOn = !isOn; }
+		public bool isOn;
 	}
 
 	public class Slider : Selectable
 	{
-		[Serializable] public class SliderEvent : UnityEvent<float> { }
-		public SliderEvent onValueChanged = new SliderEvent();
-		[SerializeField] float m_MinValue, m_MaxValue = 1f, m_Value;
+		[SerializeField] float m_MaxValue = 1f, m_Value;
 
-		public float minValue { get { return m_MinValue; } set { m_MinValue = value; this.value = m_Value; } }
 		public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; this.value = m_Value; } }
 
-		// Clamped to [minValue, maxValue]; a change raises onValueChanged.
-		public float value
-		{
-			get { return m_Value; }
-			set { var v = Mathf.Clamp(value, m_MinValue, m_MaxValue); if (v == m_Value) return; m_Value = v; onValueChanged.Invoke(v); }
-		}
+		// Clamped to [0, maxValue].
+		public float value { get { return m_Value; } set { m_Value = Mathf.Clamp(value, 0f, m_MaxValue); } }
 	}
 }

@@ -1,18 +1,13 @@
-// Stand-in for Zenject's injection attribute and interfaces (not the real Zenject).
+// Stand-in for Zenject's injection attribute and IInitializable (not the real Zenject).
 using System;
 
 namespace Zenject {
-	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property | AttributeTargets.Method | AttributeTargets.Constructor | AttributeTargets.Parameter)]
+	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Method)]
 	public class InjectAttribute : Attribute {
 		public object Id;
-		public bool Optional;
 	}
 
 	public interface IInitializable {
 		void Initialize();
-	}
-
-	public class ZenjectException : Exception {
-		public ZenjectException(string message) : base(message) {}
 	}
 }

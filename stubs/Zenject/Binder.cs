@@ -9,7 +9,6 @@ namespace Zenject {
 		public object Instance;
 		public bool HasInstance;
 		public Func<DiContainer, object> Method;
-		public bool Single;
 		public bool IsNonLazy;
 
 		public Binder(Type[] contracts) {
@@ -41,17 +40,8 @@ namespace Zenject {
 			return this;
 		}
 
+		// Every binding is single (one instance per concrete type): the game binds nothing transient.
 		public Binder AsSingle() {
-			Single = true;
-			return this;
-		}
-
-		public Binder AsCached() {
-			return AsSingle();
-		}
-
-		public Binder AsTransient() {
-			Single = false;
 			return this;
 		}
 

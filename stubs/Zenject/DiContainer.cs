@@ -38,14 +38,6 @@ namespace Zenject {
 			return Bind(typeof(T).GetInterfaces().Append(typeof(T)).ToArray()).To<T>().AsSingle();
 		}
 
-		public Binder BindInterfacesTo<T>() {
-			return Bind(typeof(T).GetInterfaces()).To<T>().AsSingle();
-		}
-
-		public Binder BindFactory<TValue, TFactory>() where TFactory : Factory<TValue> {
-			return Bind<TFactory>().AsSingle();
-		}
-
 		public Binder BindFactory<TParam1, TValue, TFactory>() where TFactory : Factory<TParam1, TValue> {
 			return Bind<TFactory>().AsSingle();
 		}
@@ -55,15 +47,11 @@ namespace Zenject {
 		}
 
 		public T Resolve<T>() {
-			return (T)Resolve(typeof(T), null, false);
+			return (T)Resolve(typeof(T), null);
 		}
 
 		public T ResolveId<T>(object id) {
-			return (T)Resolve(typeof(T), id, false);
-		}
-
-		public T TryResolve<T>() where T : class {
-			return (T)Resolve(typeof(T), null, true);
+			return (T)Resolve(typeof(T), id);
 		}
 
 		public List<T> ResolveAll<T>() {
@@ -74,25 +62,23 @@ namespace Zenject {
 			return bindings.Where(b => b.Matches(contract, id)).Select(Provide).ToList();
 		}
 
-		object Resolve(Type type, object id, bool optional) {
+		object Resolve(Type type, object id) {
 			if (type == typeof(DiContainer)) return this;
 			var binding = bindings.FirstOrDefault(b => b.Matches(type, id));
 			if (binding != null) return Provide(binding);
-			if (parent != null) return parent.Resolve(type, id, optional);
+			if (parent != null) return parent.Resolve(type, id);
 			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) {
 				var list = (IList)Activator.CreateInstance(type);
 				foreach (var item in All(type.GetGenericArguments()[0], id)) list.Add(item);
 				return list;
 			}
-			if (optional) return type.IsValueType ? Activator.CreateInstance(type) : null;
-			throw new ZenjectException("Unable to resolve " + type.Name + (id != null ? " with id " + id : ""));
+			throw new Exception("Unable to resolve " + type.Name + (id != null ? " with id " + id : ""));
 		}
 
 		object Provide(Binder b) {
 			if (b.HasInstance) return b.Instance;
 			if (b.Method != null) return b.FromInstance(b.Method(this)).Instance;
 			var concrete = b.Concrete ?? b.Contracts[0];
-			if (!b.Single) return Instantiate(concrete, new object[0]);
 			object instance;
 			if (!singletons.TryGetValue(concrete, out instance)) {
 				instance = Construct(concrete, new List<object>());
@@ -103,34 +89,28 @@ namespace Zenject {
 		}
 
 		public T Instantiate<T>(params object[] extraArgs) {
-			return (T)Instantiate(typeof(T), extraArgs);
-		}
-
-		public object Instantiate(Type type, object[] extraArgs) {
 			var args = extraArgs.ToList();
-			var instance = Construct(type, args);
+			var instance = Construct(typeof(T), args);
 			Inject(instance, args);
-			return instance;
+			return (T)instance;
 		}
 
 		object Construct(Type type, List<object> args) {
-			var ctors = type.GetConstructors();
-			var ctor = ctors.FirstOrDefault(c => c.IsDefined(typeof(InjectAttribute))) ?? ctors.OrderByDescending(c => c.GetParameters().Length).FirstOrDefault();
-			if (ctor == null) return Activator.CreateInstance(type, true);
-			return ctor.Invoke(ctor.GetParameters().Select(p => Value(p.ParameterType, p.GetCustomAttribute<InjectAttribute>(), args)).ToArray());
+			var ctor = type.GetConstructors().OrderByDescending(c => c.GetParameters().Length).First();
+			return ctor.Invoke(ctor.GetParameters().Select(p => Value(p.ParameterType, null, args)).ToArray());
 		}
 
-		object Value(Type type, InjectAttribute attribute, List<object> args) {
+		object Value(Type type, object id, List<object> args) {
 			var extra = args.FirstOrDefault(a => a != null && type.IsInstanceOfType(a));
 			if (extra != null) {
 				args.Remove(extra);
 				return extra;
 			}
-			return Resolve(type, attribute == null ? null : attribute.Id, attribute != null && attribute.Optional);
+			return Resolve(type, id);
 		}
 
-		public void Inject(object instance, params object[] extraArgs) {
-			Inject(instance, extraArgs.ToList());
+		public void Inject(object instance) {
+			Inject(instance, new List<object>());
 		}
 
 		void Inject(object instance, List<object> args) {
@@ -139,16 +119,12 @@ namespace Zenject {
 			foreach (var t in hierarchy) {
 				foreach (var field in t.GetFields(Members)) {
 					var attribute = field.GetCustomAttribute<InjectAttribute>();
-					if (attribute != null) field.SetValue(instance, Value(field.FieldType, attribute, args));
-				}
-				foreach (var property in t.GetProperties(Members)) {
-					var attribute = property.GetCustomAttribute<InjectAttribute>();
-					if (attribute != null) property.SetValue(instance, Value(property.PropertyType, attribute, args));
+					if (attribute != null) field.SetValue(instance, Value(field.FieldType, attribute.Id, args));
 				}
 			}
 			foreach (var t in hierarchy) {
 				foreach (var method in t.GetMethods(Members).Where(m => m.IsDefined(typeof(InjectAttribute)))) {
-					method.Invoke(instance, method.GetParameters().Select(p => Value(p.ParameterType, p.GetCustomAttribute<InjectAttribute>(), args)).ToArray());
+					method.Invoke(instance, method.GetParameters().Select(p => Value(p.ParameterType, null, args)).ToArray());
 				}
 			}
 		}
@@ -164,7 +140,7 @@ namespace Zenject {
 				}
 			}
 			foreach (var behaviour in gameObject.GetComponentsInChildren<MonoBehaviour>(true)) {
-				if (!(behaviour is MonoInstaller) && !(behaviour is SceneContext)) container.Inject(behaviour, new List<object>());
+				if (!(behaviour is MonoInstaller) && !(behaviour is SceneContext)) container.Inject(behaviour);
 			}
 		}
 

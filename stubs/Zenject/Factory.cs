@@ -1,17 +1,9 @@
 // Stand-in for Zenject's factories (not the real Zenject): Create passes its arguments to the constructor or [Inject] method.
 namespace Zenject {
-	public class Factory<TValue> {
-		[Inject] protected DiContainer Container;
-
-		public virtual TValue Create() {
-			return Container.Instantiate<TValue>();
-		}
-	}
-
 	public class Factory<TParam1, TValue> {
 		[Inject] protected DiContainer Container;
 
-		public virtual TValue Create(TParam1 param1) {
+		public TValue Create(TParam1 param1) {
 			return Container.Instantiate<TValue>(param1);
 		}
 	}
@@ -19,7 +11,7 @@ namespace Zenject {
 	public class Factory<TParam1, TParam2, TValue> {
 		[Inject] protected DiContainer Container;
 
-		public virtual TValue Create(TParam1 param1, TParam2 param2) {
+		public TValue Create(TParam1 param1, TParam2 param2) {
 			return Container.Instantiate<TValue>(param1, param2);
 		}
 	}

@@ -19,7 +19,7 @@ namespace Zenject {
 
 		void Awake() {
 			Container = new DiContainer();
-			foreach (var installer in Installers.Concat(GetComponents<MonoInstaller>()).Distinct()) {
+			foreach (var installer in Installers) {
 				Container.Inject(installer);
 				installer.InstallBindings();
 			}
