@@ -113,10 +113,12 @@ public static class RXExt
 	}
 
 	/// <summary>
-	/// Every press of the button (the lots collect on it).
+	/// A press on the button, or a held pointer sliding onto it (the lots collect on a swipe).
 	/// </summary>
 	public static IObservable<bool> ButtonDownsOrEnters(this Button button) {
-		return button.OnClickAsObservable().Select(_ => true);
+		return button.OnPointerDownAsObservable()
+			.Merge(button.OnPointerEnterAsObservable().Where(e => e.eligibleForClick))
+			.Select(_ => true);
 	}
 
 	/// <summary>

@@ -82,7 +82,7 @@ public class EconomyTests {
 			game.Skip(TimeSpan.FromMinutes(1));
 			game.Seconds(1);
 			var xp = player.Experience.Value;
-			screen.CollectButton.onClick.Invoke();
+			ExecuteEvents.Execute(screen.CollectButton.gameObject, new PointerEventData(null), ExecuteEvents.pointerDownHandler);
 			game.Frames(1);
 			Assert.Equal(Big(5), player.Money.Value);
 			Assert.Equal(Big(0), lot.AccumulatedProfit.Value);
@@ -96,7 +96,7 @@ public class EconomyTests {
 			game.Get<CarnivalRunner>().CarnivalEventOn.Value = true;
 			game.Skip(TimeSpan.FromMinutes(1));
 			game.Seconds(1);
-			screen.CollectButton.onClick.Invoke();
+			ExecuteEvents.Execute(screen.CollectButton.gameObject, new PointerEventData(null), ExecuteEvents.pointerDownHandler);
 			Assert.Equal(Big(5), player.Money.Value);
 			Assert.Equal(Big(10), lot.GenerationEarnings.Value);
 		}

@@ -304,7 +304,7 @@ public class EventsTests {
 			var lot = game.Get<GameService>().EconomyRunners[0].myState;
 			for (var i = 0; i < 12; i++) {
 				lot.AccumulatedProfit.Value = 10;
-				profit.CollectButton.onClick.Invoke();
+				ExecuteEvents.Execute(profit.CollectButton.gameObject, new PointerEventData(null), ExecuteEvents.pointerDownHandler);
 			}
 			game.Seconds(1);
 			Assert.Equal(12f, carnival.TapSlider.value);

@@ -20,6 +20,8 @@ namespace UniRx.Triggers
 		public static IObservable<PointerEventData> OnPointerDownAsObservable(this Component component) { return Trigger<ObservablePointerDownTrigger>(component.gameObject).stream; }
 
 		public static IObservable<PointerEventData> OnPointerUpAsObservable(this Component component) { return Trigger<ObservablePointerUpTrigger>(component.gameObject).stream; }
+
+		public static IObservable<PointerEventData> OnPointerEnterAsObservable(this Component component) { return Trigger<ObservablePointerEnterTrigger>(component.gameObject).stream; }
 	}
 
 	public class ObservableEnableTrigger : MonoBehaviour
@@ -44,6 +46,12 @@ namespace UniRx.Triggers
 	{
 		internal readonly Subject<PointerEventData> stream = new Subject<PointerEventData>();
 		void IPointerUpHandler.OnPointerUp(PointerEventData eventData) { stream.OnNext(eventData); }
+	}
+
+	public class ObservablePointerEnterTrigger : MonoBehaviour, IPointerEnterHandler
+	{
+		internal readonly Subject<PointerEventData> stream = new Subject<PointerEventData>();
+		void IPointerEnterHandler.OnPointerEnter(PointerEventData eventData) { stream.OnNext(eventData); }
 	}
 
 	public class ObservableDestroyTrigger : MonoBehaviour

@@ -6,12 +6,15 @@ namespace UnityEngine.EventSystems
 {
 	public interface IPointerDownHandler { void OnPointerDown(PointerEventData eventData); }
 	public interface IPointerUpHandler { void OnPointerUp(PointerEventData eventData); }
+	public interface IPointerEnterHandler { void OnPointerEnter(PointerEventData eventData); }
 	public interface IPointerClickHandler { void OnPointerClick(PointerEventData eventData); }
 
 	public class EventSystem : MonoBehaviour { }
 
 	public class PointerEventData
 	{
+		public bool eligibleForClick;
+
 		public PointerEventData(EventSystem eventSystem) { }
 	}
 
@@ -21,6 +24,7 @@ namespace UnityEngine.EventSystems
 
 		public static EventFunction<IPointerDownHandler> pointerDownHandler { get { return (h, d) => h.OnPointerDown(d); } }
 		public static EventFunction<IPointerUpHandler> pointerUpHandler { get { return (h, d) => h.OnPointerUp(d); } }
+		public static EventFunction<IPointerEnterHandler> pointerEnterHandler { get { return (h, d) => h.OnPointerEnter(d); } }
 		public static EventFunction<IPointerClickHandler> pointerClickHandler { get { return (h, d) => h.OnPointerClick(d); } }
 
 		public static bool Execute<T>(GameObject target, PointerEventData eventData, EventFunction<T> functor)
