@@ -10,18 +10,6 @@ using UnityEngine.UI;
 using Xunit;
 
 public class EconomyTests {
-	static ProfitManager ProfitScreen(GameFixture game, int lot) {
-		var screen = game.Screen<ProfitManager>(p => {
-			p.ProfitAmount = GameFixture.UI<Text>();
-			p.ProfitSlider = GameFixture.UI<Image>();
-			p.ProfitSliderBG = new GameObject("SliderBG");
-			p.CollectButton = GameFixture.UI<Button>();
-			p.CoinParticles = GameFixture.UI<ParticleSystem>();
-		});
-		screen.Init(lot);
-		return screen;
-	}
-
 	static void Click(Component button) {
 		ExecuteEvents.Execute(button.gameObject, new PointerEventData(null), ExecuteEvents.pointerClickHandler);
 	}
@@ -40,7 +28,7 @@ public class EconomyTests {
 		using (var game = new GameFixture()) {
 			var runner = game.Get<GameService>().EconomyRunners[0];
 			var lot = runner.myState;
-			var screen = ProfitScreen(game, 0);
+			var screen = game.ProfitScreen(0);
 			game.Skip(TimeSpan.FromMinutes(1));
 			game.Frames(3);
 			Assert.Equal(Big(5), lot.AccumulatedProfit.Value);
@@ -76,7 +64,7 @@ public class EconomyTests {
 	public void CollectingAddsMoneyXpAndTextRestartsTheLotAndHidesObjects() {
 		using (var game = new GameFixture()) {
 			var player = game.Get<PlayerData>();
-			var screen = ProfitScreen(game, 0);
+			var screen = game.ProfitScreen(0);
 			var hidden = game.Screen<HideAfterCollect>(h => Set(h, "m_delay", 2));
 			var lot = game.Get<GameService>().EconomyRunners[0].myState;
 			game.Skip(TimeSpan.FromMinutes(1));

@@ -28,18 +28,6 @@ public class EventsTests {
 		});
 	}
 
-	static ProfitManager ProfitScreen(GameFixture game, int lot) {
-		var screen = game.Screen<ProfitManager>(p => {
-			p.ProfitAmount = GameFixture.UI<Text>();
-			p.ProfitSlider = GameFixture.UI<Image>();
-			p.ProfitSliderBG = new GameObject("SliderBG");
-			p.CollectButton = GameFixture.UI<Button>();
-			p.CoinParticles = GameFixture.UI<ParticleSystem>();
-		});
-		screen.Init(lot);
-		return screen;
-	}
-
 	// Moves the clock to half past the next minute `start` of the news schedule's cycle.
 	static void SkipToNews(GameFixture game, long start) {
 		var period = game.Get<Economies>().NewsEvents.Max(r => r.StartMinute + r.MinutesActivatable);
@@ -289,7 +277,7 @@ public class EventsTests {
 				s.CoinsCollectedSource = new GameObject("CoinsSource");
 				s.GemsCollectedSource = new GameObject("GemsSource");
 			});
-			var profit = ProfitScreen(game, 0);
+			var profit = game.ProfitScreen(0);
 			game.Frames(1);
 			var markers = carnival.RewardContainer.transform;
 			Assert.Equal(4, markers.childCount);

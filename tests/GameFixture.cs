@@ -5,6 +5,7 @@ using Facebook.Unity;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 using Zenject;
 
@@ -62,6 +63,19 @@ public class GameFixture : IDisposable {
 		if (setup != null) setup(screen);
 		Container.InjectGameObject(go);
 		go.SetActive(true);
+		return screen;
+	}
+
+	/// <summary>The lot's profit screen, as the scene puts one on each lot.</summary>
+	public ProfitManager ProfitScreen(int lot) {
+		var screen = Screen<ProfitManager>(p => {
+			p.ProfitAmount = UI<Text>();
+			p.ProfitSlider = UI<Image>();
+			p.ProfitSliderBG = new GameObject("SliderBG");
+			p.CollectButton = UI<Button>();
+			p.CoinParticles = UI<ParticleSystem>();
+		});
+		screen.Init(lot);
 		return screen;
 	}
 
