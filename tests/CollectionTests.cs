@@ -1,28 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Big;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static GameFixture;
 
 public class CollectionTests {
-	// The scene's part: a screen's [SerializeField] private fields.
-	static FieldInfo FieldOf(object target, string field) {
-		for (var t = target.GetType(); ; t = t.BaseType) {
-			var f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-			if (f != null) return f;
-		}
-	}
-
-	static void Set(object target, string field, object value) {
-		FieldOf(target, field).SetValue(target, value);
-	}
-
 	static Text TextOf(object target, string field) {
-		return (Text)FieldOf(target, field).GetValue(target);
+		return GameFixture.Field<Text>(target, field);
 	}
 
 	static CharacterState Character(GameFixture game, int id, long level) {
@@ -164,12 +152,7 @@ public class CollectionTests {
 			var badge = game.Screen<SuitcaseBadgeManager>();
 			game.Screen<SuitcaseFoundManager>(f => {
 				f.AdSource = new GameObject("Ad").transform;
-				f.slerps = GameFixture.UI<SlerpManager>();
-				f.slerps.Pool = GameFixture.UI<PoolManager>();
-				f.slerps.Pool.Prefab = new GameObject("Particle");
-				f.slerps.Pool.Prefab.SetActive(false);
-				f.slerps.Pool.Prefab.AddComponent<SlerpParticle>();
-				f.slerps.Target = GameFixture.UI<Animator>();
+				f.slerps = game.Slerp();
 			});
 			var notes = new List<string>();
 			game.Get<UIState>().Notifications.Subscribe(notes.Add);

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using Big;
 using Spine.Unity;
 using UniRx;
@@ -8,14 +7,11 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static GameFixture;
 
 public class EconomyTests {
 	static void Click(Component button) {
 		ExecuteEvents.Execute(button.gameObject, new PointerEventData(null), ExecuteEvents.pointerClickHandler);
-	}
-
-	static void Set(object target, string field, object value) {
-		target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).SetValue(target, value);
 	}
 
 	static BigDouble Big(double value) {
@@ -213,10 +209,6 @@ public class EconomyTests {
 			Set(w, "LetsGoButton", new GameObject("LetsGo"));
 			Set(w, "m_doubleText", GameFixture.UI<Text>());
 		});
-	}
-
-	static T Field<T>(object target, string name) {
-		return (T)target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
 	}
 
 	static void AdLoaded(GameFixture game, WelcomeBackManager welcome) {

@@ -8,26 +8,9 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static GameFixture;
 
 public class EventsTests {
-	static void Set(object o, string field, object value) {
-		FieldInfo f = null;
-		for (var t = o.GetType(); f == null; t = t.BaseType)
-			f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-		f.SetValue(o, value);
-	}
-
-	static SlerpManager Slerp(GameFixture game) {
-		var particle = new GameObject("Particle");
-		particle.SetActive(false);
-		particle.AddComponent<SlerpParticle>();
-		return game.Screen<SlerpManager>(s => {
-			s.Pool = GameFixture.UI<PoolManager>();
-			s.Pool.Prefab = particle;
-			s.Target = GameFixture.UI<Animator>();
-		});
-	}
-
 	// Moves the clock to half past the next minute `start` of the news schedule's cycle.
 	static void SkipToNews(GameFixture game, long start) {
 		var period = game.Get<Economies>().NewsEvents.Max(r => r.StartMinute + r.MinutesActivatable);
@@ -72,7 +55,7 @@ public class EventsTests {
 				Set(m, "NewLevelNumberText", number);
 				Set(m, "NewTitleText", title);
 				Set(m, "LevelUpEffect", effect);
-				Set(m, "GemSlerp", Slerp(game));
+				Set(m, "GemSlerp", game.Slerp());
 				Set(m, "GemLocation", new GameObject("GemLocation"));
 				Set(m, "AmountOfGemsText", GameFixture.UI<Text>());
 			});
@@ -192,10 +175,10 @@ public class EventsTests {
 			var news = game.Get<NewsEventRunner>();
 			SkipToNews(game, 19);
 			var screen = NewsScreen(game);
-			Func<string, GameObject> content = name => (GameObject)typeof(NewsEventManager).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(screen);
+			Func<string, GameObject> content = name => Field<GameObject>(screen, name);
 			game.Frames(1);
 			Assert.True(content("m_nextScoopContent").activeSelf);
-			Assert.Equal(HudManager.formatSeconds(news.SecondsToNextEvent.Value), ((Text)typeof(NewsEventManager).GetField("m_nextScoopTimer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(screen)).text);
+			Assert.Equal(HudManager.formatSeconds(news.SecondsToNextEvent.Value), Field<Text>(screen, "m_nextScoopTimer").text);
 			Assert.InRange(news.SecondsToNextEvent.Value, 1, 60);
 			game.Skip(TimeSpan.FromMinutes(1));
 			game.Seconds(1.1f);
@@ -264,14 +247,14 @@ public class EventsTests {
 				c.CoinsCollected = GameFixture.UI<Text>();
 				c.GemsCollected = GameFixture.UI<Text>();
 				c.RewardContainer = new GameObject("Rewards");
-				c.GemsToCollected = Slerp(game);
+				c.GemsToCollected = game.Slerp();
 				c.CarnivalNotAvailable = new GameObject("NotAvailable");
 				c.CarnivalReady = new GameObject("Ready");
 				c.CarnivalEntry = GameFixture.UI<Button>();
 			});
 			var success = game.Screen<CarnivalSuccessManager>(s => {
-				s.CoinSlerps = Slerp(game);
-				s.GemsSlerps = Slerp(game);
+				s.CoinSlerps = game.Slerp();
+				s.GemsSlerps = game.Slerp();
 				s.CoinsCollected = GameFixture.UI<Text>();
 				s.GemsCollected = GameFixture.UI<Text>();
 				s.CoinsCollectedSource = new GameObject("CoinsSource");

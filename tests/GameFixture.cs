@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using Facebook.Unity;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -81,6 +82,49 @@ public class GameFixture : IDisposable {
 
 	public static T UI<T>(string name = null) where T : Component {
 		return new GameObject(name ?? typeof(T).Name).AddComponent<T>();
+	}
+
+	/// <summary>The scene's part: a screen's serialized field, public or private, of its class or a base class.</summary>
+	public static FieldInfo FieldOf(object target, string field) {
+		for (var t = target.GetType(); ; t = t.BaseType) {
+			var f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+			if (f != null) return f;
+		}
+	}
+
+	public static void Set(object target, string field, object value) {
+		FieldOf(target, field).SetValue(target, value);
+	}
+
+	public static T Field<T>(object target, string field) {
+		return (T)FieldOf(target, field).GetValue(target);
+	}
+
+	/// <summary>A slerp to a counter's animator, with its pool of particles.</summary>
+	public SlerpManager Slerp() {
+		var particle = new GameObject("Particle");
+		particle.SetActive(false);
+		particle.AddComponent<SlerpParticle>();
+		return Screen<SlerpManager>(s => {
+			s.Pool = UI<PoolManager>();
+			s.Pool.Prefab = particle;
+			s.Target = UI<Animator>();
+		});
+	}
+
+	/// <summary>The HUD: its coin and gem counters, the notification banner and the gem slerp.</summary>
+	public HudManager Hud() {
+		return Screen<HudManager>(h => {
+			foreach (var name in new[] { "GemText", "CoinText" }) {
+				var rolling = UI<RollingTextManager>(name);
+				rolling.Target = UI<Text>();
+				Set(h, name, rolling);
+			}
+			h.NotificationBanner = new GameObject("Banner");
+			h.NotificationBanner.AddComponent<NotificationItem>().NotificationText = h.NotificationBanner.AddComponent<Text>();
+			h.NotificationBannerPoolTransform = new GameObject("Banners").transform;
+			Set(h, "GemSlerp", Slerp());
+		});
 	}
 
 	/// <summary>Quits as the start does (pause, quit, which saves) and loads the scene again from the save.</summary>

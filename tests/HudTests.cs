@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Big;
 using UniRx;
 using UnityEngine;
@@ -9,50 +8,9 @@ using UnityEngine.EventSystems;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
+using static GameFixture;
 
 public class HudTests {
-	static T Child<T>(Component parent, string name = null) where T : Component {
-		var c = GameFixture.UI<T>(name);
-		c.transform.SetParent(parent.transform, false);
-		return c;
-	}
-
-	static FieldInfo Field(object o, string field) {
-		return o.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance);
-	}
-
-	static void Set(object o, string field, object value) {
-		Field(o, field).SetValue(o, value);
-	}
-
-	static T Get<T>(object o, string field) {
-		return (T)Field(o, field).GetValue(o);
-	}
-
-	static SlerpManager Slerp(HudManager hud, string name) {
-		var slerp = Child<SlerpManager>(hud, name + "Slerp");
-		slerp.Pool = Child<PoolManager>(hud, name + "Pool");
-		slerp.Pool.Prefab = new GameObject("Particle");
-		slerp.Pool.Prefab.SetActive(false);
-		slerp.Pool.Prefab.AddComponent<SlerpParticle>();
-		slerp.Target = GameFixture.UI<Animator>(name + "Counter");
-		return slerp;
-	}
-
-	static HudManager Hud(GameFixture game) {
-		return game.Screen<HudManager>(h => {
-			foreach (var name in new[] { "GemText", "CoinText" }) {
-				var rolling = Child<RollingTextManager>(h, name);
-				rolling.Target = GameFixture.UI<Text>();
-				Set(h, name, rolling);
-			}
-			h.NotificationBanner = new GameObject("Banner");
-			h.NotificationBanner.AddComponent<NotificationItem>().NotificationText = h.NotificationBanner.AddComponent<Text>();
-			h.NotificationBannerPoolTransform = new GameObject("Banners").transform;
-			Set(h, "GemSlerp", Slerp(h, "Gem"));
-		});
-	}
-
 	static void FramesUntil(GameFixture game, Func<bool> done) {
 		var until = DateTime.UtcNow.AddSeconds(10);
 		while (!done() && DateTime.UtcNow < until) game.Frames(1);
@@ -62,7 +20,7 @@ public class HudTests {
 	[Fact]
 	public void GemPurchaseBlocksTheHudThenRollsTheGemCounterShowsABannerAndFliesGems() {
 		using (var game = new GameFixture()) {
-			var hud = Hud(game);
+			var hud = game.Hud();
 			var ui = game.Get<UIState>();
 			var player = game.Get<PlayerData>();
 			var gems = player.Gems.Value;
@@ -73,10 +31,10 @@ public class HudTests {
 			game.Seconds(1);
 			Assert.Equal(Menu.None, ui.MenuOpen.Value);
 			Assert.Equal(gems + 100, player.Gems.Value);
-			Assert.Equal(new BigDouble(gems + 100).ToString(2), Get<RollingTextManager>(hud, "GemText").Target.text);
+			Assert.Equal(new BigDouble(gems + 100).ToString(2), Field<RollingTextManager>(hud, "GemText").Target.text);
 			Assert.Equal(1, hud.NotificationBannerPoolTransform.childCount);
 			Assert.Equal("Thank you! 100", hud.NotificationBannerPoolTransform.GetChild(0).GetComponent<NotificationItem>().NotificationText.text);
-			Assert.Equal(Enumerable.Repeat("Coinhit", 10), Get<SlerpManager>(hud, "GemSlerp").Target.Triggers);
+			Assert.Equal(Enumerable.Repeat("Coinhit", 10), Field<SlerpManager>(hud, "GemSlerp").Target.Triggers);
 			game.Seconds(1.5f);
 			Assert.Equal(0, hud.NotificationBannerPoolTransform.childCount);
 		}
@@ -85,7 +43,7 @@ public class HudTests {
 	[Fact]
 	public void AnUnpaidPurchaseClosesTheBlockingPopupWithANotCompletedBanner() {
 		using (var game = new GameFixture()) {
-			var hud = Hud(game);
+			var hud = game.Hud();
 			var player = game.Get<PlayerData>();
 			var gems = player.Gems.Value;
 			game.Frames(2);
@@ -100,7 +58,7 @@ public class HudTests {
 	[Fact]
 	public void OnlyParentMenusOpenAsParentAndClosingMenusKeepsTheParent() {
 		using (var game = new GameFixture()) {
-			var hud = Hud(game);
+			var hud = game.Hud();
 			var ui = game.Get<UIState>();
 			var anyOpen = false;
 			ui.MenuOrParentMenuOpen.Subscribe(open => anyOpen = open);
@@ -122,7 +80,7 @@ public class HudTests {
 	[Fact]
 	public void FailedAdsOpenTheirPopupAndOtherEndsTheSkipPopup() {
 		using (var game = new GameFixture()) {
-			Hud(game);
+			game.Hud();
 			var ui = game.Get<UIState>();
 			var ads = game.Get<AdService>();
 			ads.AdResults.Value = new AdWatched { result = AdService.V2PShowResult.Failed, network = AdNetwork.Vintra };
@@ -202,7 +160,7 @@ public class HudTests {
 				var music = game.Screen<DynamicAudioSource>(s => { s.name = "Theme"; s.isMusic = true; s.source = s.gameObject.AddComponent<AudioSource>(); });
 				var sound = game.Screen<DynamicClip>(c => c.name = "Coin");
 				var random = game.Screen<RandomClip>(c => c.clips = new[] { "Coin", "Coin" });
-				FramesUntil(game, () => music.source.clip != null && Get<AudioClip>(sound, "clip") != null && Get<System.Collections.IDictionary>(random, "loadedClips").Count > 0);
+				FramesUntil(game, () => music.source.clip != null && Field<AudioClip>(sound, "clip") != null && Field<System.Collections.IDictionary>(random, "loadedClips").Count > 0);
 				Assert.Equal("Theme", music.source.clip.name);
 				Assert.True(music.source.isPlaying);
 				AudioSource.PlayedAtPoint.Clear();
@@ -325,7 +283,7 @@ public class HudTests {
 				Debug.LogException(new InvalidOperationException("boom"));
 				game.Exceptions.Clear();
 				Assert.True(content.activeSelf);
-				Assert.StartsWith("InvalidOperationException: boom\n", Get<Text>(shown, "StackTraceText").text);
+				Assert.StartsWith("InvalidOperationException: boom\n", Field<Text>(shown, "StackTraceText").text);
 			}
 		} finally {
 			Debug.isDebugBuild = false;

@@ -2,30 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UniRx;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
+using static GameFixture;
 
 public class StoreTests {
 	const string Bundle1 = "com.selnevan.city.bundle1", Bundle2 = "com.selnevan.city.bundle2";
-
-	// The scene's part: serialized private fields of a screen.
-	static void Set(object o, string field, object value) {
-		o.GetType().GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValue(o, value);
-	}
-
-	static HudManager Hud(GameFixture game) {
-		return game.Screen<HudManager>(h => {
-			foreach (var counter in new[] { "CoinText", "GemText" }) {
-				var rolling = GameFixture.UI<RollingTextManager>();
-				rolling.Target = GameFixture.UI<Text>();
-				Set(h, counter, rolling);
-			}
-		});
-	}
 
 	static AdProvider Provider(GameFixture game, AdNetwork network) {
 		return game.Container.ResolveAll<AdProvider>().First(p => p.GetId() == network);
@@ -50,7 +35,7 @@ public class StoreTests {
 			var ads = game.Get<AdService>();
 			var player = game.Get<PlayerData>();
 			var ui = game.Get<UIState>();
-			Hud(game);
+			game.Hud();
 			game.Seconds(5);
 			Assert.True(ads.AdReady.Value);
 			ads.ShowAd(AdPlacement.taxbreak);
