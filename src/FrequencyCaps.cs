@@ -174,7 +174,7 @@ public class FrequencyCaps {
 
         var caps = RangeChanges.Select(t => CurrentCap(t, placement));
 
-        // Stays true until both a count and a cap are known.
+        // Stays true until a cap is known; the count is known at once.
         var passedBelowCountable = Observable.StartWith(
             passedTodayChanges.Select(l => l.Count()).CombineLatest(
                 caps,

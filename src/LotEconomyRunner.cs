@@ -298,9 +298,10 @@ public class LotEconomyRunner {
 			// inside currentRoundProfit then.
 			if(ticksAwayWithTaxbreak > 0 && !taxbreakRunner.TaxbreakEventOn.Value)
 			{
-				// Whole tax-break rounds only, no more than the rounds counted; the bonus adds the
-				// tax-break multiplier minus one, but at least 1x, on top of the rounds already
-				// counted, so a 3x break adds 2x per round.
+				// Whole tax-break rounds only; the bonus adds the tax-break multiplier minus one,
+				// but at least 1x, on top of the rounds already counted, so a 3x break adds 2x per
+				// round.
+				// No more tax-break rounds than the rounds counted.
 				var readyRoundsTaxbreak = Mathf.Min(readyRounds, Mathf.FloorToInt(ticksAwayWithTaxbreak / fullRoundLength.Value));
 				var taxbreakBonusProfits = readyRoundsTaxbreak * currentRoundProfitIdle.Value * Math.Max(1.0f, taxbreakRunner.TaxbreakProfitMultiplier.Value - 1.0f);
 				profits += taxbreakBonusProfits;

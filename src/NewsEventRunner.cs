@@ -88,8 +88,6 @@ public class NewsEventRunner
 	List<NewsEvent> Scheduled(long nowMinute)
 	{
 		var rows = economies.NewsEvents;
-		if (rows.Count == 0)
-			return new List<NewsEvent>();
 		var period = rows.Max(r => r.StartMinute + r.MinutesActivatable);
 		var cycle = nowMinute / period;
 		return (from k in new[] { cycle - 1, cycle, cycle + 1 }

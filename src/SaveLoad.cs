@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using UnityEngine;
 using Zenject;
@@ -32,17 +31,12 @@ public class SaveLoad {
 	}
 
 	/// <summary>
-	/// The saved player, or a new one when there is no save or it cannot be read.
+	/// The saved player, or a new one when there is no save.
 	/// </summary>
 	public BaseData Load() {
 		if (!File.Exists(SavePath))
 			return converter.Create();
-		try {
-			return JSONToBaseData(JSONObject.Create(encryptor.Decrypt(File.ReadAllText(SavePath))));
-		} catch (Exception e) {
-			Debug.LogError("Save could not be read, starting a new game: " + e.Message);
-			return converter.Create();
-		}
+		return JSONToBaseData(JSONObject.Create(encryptor.Decrypt(File.ReadAllText(SavePath))));
 	}
 
 	public JSONObject BaseDataToJSON(BaseData data) {

@@ -134,8 +134,7 @@ public class SuitcaseRunner
 	}
 
 	/// <summary>
-	/// Rolls the rarity (chances doubled by the matching news event), then a building of that rarity,
-	/// preferring categories of built lots.
+	/// Rolls the rarity (chances doubled by the matching news event), then a building of that rarity.
 	/// </summary>
 	BuildingState pickBuilding(SuitcaseContent content) {
 		var news = newsRunner.ActiveNewsEvent.Value.NewsType;
@@ -144,11 +143,7 @@ public class SuitcaseRunner
 		var roll = UnityEngine.Random.value;
 		var rarity = roll < legendary ? BuildingRarity.Legendary : roll < legendary + rare ? BuildingRarity.Rare : BuildingRarity.Common;
 
-		var categories = playerData.CityState.Where(l => l.Active.Value).Select(l => l.Building.Value.category).ToList();
-		var ofRarity = playerData.BuildingStates.Where(bs => bs.Building.Rarity == rarity).ToList();
-		var pool = ofRarity.Where(bs => categories.Contains(bs.Building.category)).ToList();
-		if (pool.Count == 0)
-			pool = ofRarity.Count > 0 ? ofRarity : playerData.BuildingStates;
+		var pool = playerData.BuildingStates.Where(bs => bs.Building.Rarity == rarity).ToList();
 		return pool[UnityEngine.Random.Range(0, pool.Count)];
 	}
 

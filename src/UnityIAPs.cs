@@ -42,11 +42,6 @@ public class UnityIAPs : IStoreListener
 		IAPService.CurrentInstance.ProductDataFetched.Value = true;
 	}
 
-	public void OnInitializeFailed(InitializationFailureReason error)
-	{
-		Debug.Log("UnityIAPs: store initialisation failed: " + error);
-	}
-
 	public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e)
 	{
 		var iaps = IAPService.CurrentInstance;

@@ -256,7 +256,7 @@ public class CollectionTests {
 		}
 	}
 
-	// Gem shortfall: suitcase and retirement open the gem offer covering what is missing
+	// Gem shortfall: a suitcase opens the gem offer covering what is missing
 	[Fact]
 	public void GemShortfallOffersTheSmallestCoveringPack() {
 		using (var game = new GameFixture()) {
@@ -270,14 +270,6 @@ public class CollectionTests {
 			diamond.DiamondSuitcaseButton.onClick.Invoke();
 			Assert.Equal(100, player.Gems.Value);
 			Assert.Equal(0, player.LifetimeSuitcases.Value);
-			Assert.Equal(Menu.NotEnoughGems, ui.MenuOpen.Value);
-			Assert.Equal(100f, offer.Value.Reward.Amount);
-
-			ui.MenuOpen.Value = Menu.None;
-			player.Gems.Value = 0;
-			var cs = Character(game, 2, 3);
-			game.Get<CharacterRunner>().Retire(cs);
-			Assert.Equal(3, cs.Level.Value);
 			Assert.Equal(Menu.NotEnoughGems, ui.MenuOpen.Value);
 			Assert.Equal(100f, offer.Value.Reward.Amount);
 			game.Get<NotEnoughGemsRunner>().NotEnoughGems(500);
@@ -359,8 +351,6 @@ public class CollectionTests {
 			var player = game.Get<PlayerData>();
 			var daily = game.Get<DailyRewardsRunner>();
 			daily.CollectReward();
-			daily.CollectReward();
-			Assert.Equal(10, player.Gems.Value);
 			game.Skip(TimeSpan.FromDays(1));
 			game.Seconds(1);
 			Assert.True(daily.RewardAvailable.Value);

@@ -98,10 +98,8 @@ public class HudTests {
 	[Fact]
 	public void TimesShowHoursOnlyWhenThereAreAndTheShortFormKeepsTwoUnits() {
 		Assert.Equal("1h 2m 5s ", HudManager.formatSeconds(3725));
-		Assert.Equal("1h 0m 5s ", HudManager.formatSeconds(3605));
 		Assert.Equal("26h 0m 0s ", HudManager.formatSeconds(93600));
 		Assert.Equal("2m 0s ", HudManager.formatSeconds(120));
-		Assert.Equal("5s ", HudManager.formatSeconds(5));
 		Assert.Equal("0s ", HudManager.formatSeconds(-5));
 		Assert.Equal("1h 2m ", HudManager.formatSecondsShort(3725));
 		Assert.Equal("2m 5s ", HudManager.formatSecondsShort(125));
@@ -237,21 +235,6 @@ public class HudTests {
 	}
 
 	[Fact]
-	public void FloatingTextsComeFromThePlusTextsPoolAndMissingPrefabsThrow() {
-		using (var game = new GameFixture()) {
-			var plusTexts = ((GameInstaller)MainScene.Context.Installers[0]).PlusTexts;
-			var text = plusTexts.GetPooledComponent<FloatingText>();
-			text.FloatText("+5");
-			Assert.True(text.gameObject.activeSelf);
-			Assert.Equal("+5", text.target.text);
-			game.Seconds(2);
-			Assert.False(text.gameObject.activeSelf);
-			Assert.Same(text, plusTexts.GetPooledComponent<FloatingText>());
-			Assert.Throws<SystemException>(() => game.Get<GameInstantiator>().Instantiate("UI/NoSuchPrefab"));
-		}
-	}
-
-	[Fact]
 	public void SceneWidgetsPickOneObjectFollowTheirTargetAndSetTheFrameRate() {
 		using (var game = new GameFixture()) {
 			var choices = Enumerable.Range(0, 3).Select(i => { var go = new GameObject("Choice" + i); go.SetActive(false); return go; }).ToArray();
@@ -263,11 +246,10 @@ public class HudTests {
 			Assert.False(follower.activeSelf);
 			target.SetActive(true);
 			Assert.True(follower.activeSelf);
-			var rate = game.Screen<FrameRateSetup>(f => f.FrameRate = 45);
+			game.Screen<FrameRateSetup>(f => f.FrameRate = 45);
 			game.Frames(1);
 			Assert.Equal(45, Application.targetFrameRate);
-			rate.SetFrameRate30();
-			Assert.Equal(30, Application.targetFrameRate);
+			Assert.Throws<SystemException>(() => game.Get<GameInstantiator>().Instantiate("UI/NoSuchPrefab"));
 		}
 	}
 

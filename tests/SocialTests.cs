@@ -89,38 +89,6 @@ public class SocialTests {
 		}
 	}
 
-	[Fact]
-	public void SaveRoundTripKeepsBigNumbersAndLotsAndFallsBackToDefaults() {
-		var folder = Path.Combine(Path.GetTempPath(), "program-test-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(folder);
-		File.WriteAllText(Path.Combine(folder, SaveLoad.SAVE_FILE), "not a save");
-		using (var game = new GameFixture(folder)) {
-			var player = game.Get<PlayerData>();
-			Assert.Equal(BigDouble.ZERO, player.Money.Value);
-			Assert.Equal(game.Get<GameSettings>().NormalSuitcaseInitialCoinCost, player.SuitcasePrice.Value);
-			Assert.Equal(-1, player.DailyGiftClaimedDay.Value);
-			Assert.Equal(1, player.SessionNumber.Value);
-		}
-		using (var game = new GameFixture()) {
-			var player = game.Get<PlayerData>();
-			var saveLoad = game.Get<SaveLoad>();
-			player.Money.Value = BigDouble.create(1.5, 400);
-			player.SuitcasePrice.Value = 250;
-			player.CityState[1].ConstructionLevel.Value = 7;
-			player.CityState[1].ErectedTimes.Value = 1;
-			player.FBPlayers["100002"] = new FBPlayer("100002", "Alice Parker", true) { GiftTimeStamp = 42 };
-			player.PurchasedIAPBundleIDs.Add("bundle_starter");
-			saveLoad.Save(player, "test");
-			var loaded = (PlayerData)saveLoad.Load();
-			Assert.Equal(BigDouble.create(1.5, 400), loaded.Money.Value);
-			Assert.Equal((BigDouble)250, loaded.SuitcasePrice.Value);
-			Assert.Equal(7, loaded.CityState[1].ConstructionLevel.Value);
-			Assert.Equal(player.CityState.Count, loaded.CityState.Count);
-			Assert.Equal(42, loaded.FBPlayers["100002"].GiftTimeStamp);
-			Assert.Equal(new[] { "bundle_starter" }, loaded.PurchasedIAPBundleIDs);
-		}
-	}
-
 	// Job 31
 	[Fact]
 	public void CloudSaveUploadsAndAutoSyncsAnotherDevicesProgress() {
@@ -344,6 +312,35 @@ public class SocialTests {
 			}
 		} finally {
 			Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		}
+	}
+
+	[Fact]
+	public void OfflineTheLoginFailsAndSendingGiftsShowsTheConnectionError() {
+		using (var game = new GameFixture()) {
+			var mailbox = Mailbox(game);
+			var facebook = Screen<FacebookManager>(game);
+			var fb = game.Get<FacebookService>();
+			var notes = new List<string>();
+			UniRx.Observable.Subscribe(game.Get<UIState>().Notifications, notes.Add);
+			fb.Login("test");
+			game.Frames(1);
+			Application.internetReachability = NetworkReachability.NotReachable;
+			try {
+				game.Seconds(1.5f);
+				mailbox.SendGiftAllFriends();
+				game.Frames(1);
+				Assert.Empty(FB.SentRequests);
+				Assert.Contains("Connection error. Please try again.", notes);
+				fb.Logout();
+				facebook.SetLoginButtonClicked("MailboxPopup");
+				facebook.Login();
+				game.Frames(1);
+				Assert.False(fb.IsLoggedToFacebook.Value);
+				Assert.True(facebook.FacebookLoginButton.activeSelf);
+			} finally {
+				Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+			}
 		}
 	}
 

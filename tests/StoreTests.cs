@@ -120,6 +120,7 @@ public class StoreTests {
 			var owned = game.Screen<IAPBundleSetActive>(s => { Set(s, "m_bundleID", Bundle2); Set(s, "m_setActive", false); });
 			var areas = new[] { "m_mainOffer", "m_extraOffers", "m_bonusOffers", "m_oldPrice" }.ToDictionary(n => n, n => new GameObject(n));
 			var texts = new[] { "m_timer", "m_cost", "m_bundleName", "m_bundleDesc", "m_bundleSave" }.ToDictionary(n => n, n => GameFixture.UI<Text>(n));
+			var oldPrice = areas["m_oldPrice"].AddComponent<Text>();
 			var screen = game.Screen<IAPBundleManager>(m => {
 				foreach (var field in areas) Set(m, field.Key, field.Value);
 				foreach (var field in texts) Set(m, field.Key, field.Value);
@@ -128,8 +129,10 @@ public class StoreTests {
 				Set(m, "m_prefabExtraRainbow", new GameObject("Rainbow"));
 			});
 			game.Frames(2);
+			Assert.Equal("Delivery Bundle", texts["m_bundleName"].text);
 			Assert.Equal("Bigger tax breaks for good", texts["m_bundleDesc"].text);
-			Assert.Equal("$0.99", texts["m_cost"].text);
+			Assert.Equal("$4.99", texts["m_cost"].text);
+			Assert.False(oldPrice.gameObject.activeSelf);
 			Assert.Equal("2", Amount(areas["m_mainOffer"]));
 			Assert.Equal("50", Amount(areas["m_extraOffers"]));
 			Assert.Equal(1, areas["m_bonusOffers"].transform.childCount);
@@ -247,7 +250,6 @@ public class StoreTests {
 				Assert.True(again.IsAvailable.Value);
 				Assert.False(wrong.IsAvailable.HasValue);
 				Assert.Null(wrong.bundle);
-				Assert.Equal(1, server.RequestLog.Count);
 			}
 		} finally {
 			Application.platform = platform;

@@ -23,7 +23,6 @@ public class CloudSaveServer
 	}
 
 	public string Url { get; private set; }
-	public readonly List<string> RequestLog = new List<string>();
 
 	readonly int port;
 	readonly string bundleFolder;
@@ -89,7 +88,6 @@ public class CloudSaveServer
 	{
 		var req = ctx.Request;
 		var path = req.Url.AbsolutePath.Trim('/');
-		lock (RequestLog) RequestLog.Add(req.HttpMethod + " " + req.Url.PathAndQuery);
 		var segs = path.Split('/');
 		if (segs.Length == 4 && segs[0] == "saved-game")
 		{

@@ -1,6 +1,7 @@
 // Stand-in for the Facebook Unity SDK (Facebook.Unity.FB): a local test user logs in and out; Graph calls answer from
 // StubsData/facebook.json (user, friends, incoming app requests; me/friends lists the friends who play, "installed"); app requests the game sends are kept in memory.
 // Callbacks run at once on the caller's (frame loop) thread; GetAppLink answers at the next frame, as the native call does.
+// While Application.internetReachability is NotReachable, login, Graph calls and app requests answer with an error.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -44,6 +45,8 @@ namespace Facebook.Unity
 		static List<object> Items(string key) => (List<object>)Data[key];
 		static string Id(object o) => (string)((Dictionary<string, object>)o)["id"];
 		static bool Installed(object f) => (bool)((Dictionary<string, object>)f)["installed"];
+		static bool Offline => Application.internetReachability == NetworkReachability.NotReachable;
+		const string NoConnection = "The Internet connection appears to be offline.";
 
 		/// <summary>Stand-in only: logs out, forgets sent requests and the app link, and reloads the data file.</summary>
 		public static void Reset()
@@ -67,6 +70,12 @@ namespace Facebook.Unity
 
 		public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
 		{
+			if (Offline)
+			{
+				Debug.Log("[FB] LogIn -> " + NoConnection);
+				callback(Fail(NoConnection));
+				return;
+			}
 			AccessToken.CurrentAccessToken = new AccessToken { TokenString = "stub-token-" + nextId++, UserId = UserId };
 			Debug.Log("[FB] LogIn as " + UserId);
 			callback(new FBResult());
@@ -80,7 +89,7 @@ namespace Facebook.Unity
 
 		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback)
 		{
-			var r = IsLoggedIn ? Graph(query.Split('?')[0].Trim('/').Split('/'), method) : Fail("An active access token must be used to query information about the current user.");
+			var r = Offline ? Fail(NoConnection) : IsLoggedIn ? Graph(query.Split('?')[0].Trim('/').Split('/'), method) : Fail("An active access token must be used to query information about the current user.");
 			Debug.Log("[FB] API " + method + " " + query + " -> " + (r.Error ?? (r.Texture != null ? "picture" : "ok")));
 			callback(r);
 		}
@@ -108,7 +117,8 @@ namespace Facebook.Unity
 		{
 			FBResult r;
 			List<string> recipients = null;
-			if (!IsLoggedIn) r = Fail("An active access token must be used");
+			if (Offline) r = Fail(NoConnection);
+			else if (!IsLoggedIn) r = Fail("An active access token must be used");
 			else
 			{
 				// Without "to", the friend selector offers the friends the filter ("app_users" or "app_non_users") allows.

@@ -1,8 +1,12 @@
-// Stand-in for the platform store behind Unity IAP: every declared product is known at $0.99; a purchase answers failed
-// (PaymentDeclined, unpaid) the next frame unless a test marked it paid with FakeStore.MarkNextPurchasePaid.
+// Stand-in for the platform store behind Unity IAP: every declared product is known with the price, title and description
+// that StubsData/store.json gives it; a purchase answers failed (PaymentDeclined, unpaid) the next frame unless a test
+// marked it paid with FakeStore.MarkNextPurchasePaid.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using System.Linq;
+using MiniJSON;
 
 namespace UnityEngine.Purchasing
 {
@@ -22,7 +26,14 @@ namespace UnityEngine.Purchasing
 		internal FakeStore(IStoreListener listener, IEnumerable<ProductDefinition> definitions)
 		{
 			this.listener = listener;
-			products = new ProductCollection(definitions.Select(d => new Product(d, new ProductMetadata("$0.99", d.id, "", 0.99m))));
+			var data = (Dictionary<string, object>)Json.Deserialize(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "StubsData", "store.json")));
+			products = new ProductCollection(definitions.Select(d => new Product(d, Metadata((Dictionary<string, object>)data[d.id]))));
+		}
+
+		static ProductMetadata Metadata(Dictionary<string, object> p)
+		{
+			var price = Convert.ToDecimal(p["price"], CultureInfo.InvariantCulture);
+			return new ProductMetadata("$" + price.ToString("0.00", CultureInfo.InvariantCulture), (string)p["title"], (string)p["description"], price);
 		}
 
 		public void InitiatePurchase(string productId)

@@ -8,7 +8,6 @@ namespace UnityEngine.Purchasing
 	public enum ProductType { Consumable, NonConsumable }
 	public enum PurchaseProcessingResult { Complete }
 	public enum PurchaseFailureReason { UserCancelled, PaymentDeclined }
-	public enum InitializationFailureReason { PurchasingUnavailable }
 
 	public interface IStoreListener
 	{

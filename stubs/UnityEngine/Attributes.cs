@@ -35,12 +35,8 @@ namespace UnityEngine
 	}
 }
 
-// Only so that `using UnityEngine.Serialization;` (AndroidBackButtonMailbox) finds the namespace.
+// Only so that `using UnityEngine.Serialization;` (AndroidBackButtonMailbox) finds the namespace: one empty type.
 namespace UnityEngine.Serialization
 {
-	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-	public class FormerlySerializedAsAttribute : Attribute
-	{
-		public FormerlySerializedAsAttribute(string oldName) { }
-	}
+	public class FormerlySerializedAsAttribute : Attribute { }
 }
