@@ -75,4 +75,7 @@ public class GameSettings : BaseSettings {
 	public int OfferEveryNthReplace = 3;
 	public int OfferEveryNthReplaceLowSpender = 5;
 	public int OfferEveryNthSession = 3;
+
+	// Local notifications: reminders, in seconds after the game goes to the background
+	public List<int> NotificationTimings = new List<int> { 3600, 28800, 86400 };
 }

@@ -14,14 +14,25 @@ public class NotificationService : IInitializable
     private const int MAX_NOTIFICATIONS = 30;
 
 	[Inject] BaseData Data;
+	[Inject] GameSettings settings;
+	[Inject] LocalizationService localization;
 
 	[Inject]
 	void Init()
 	{
+		m_messageTimings = settings.NotificationTimings;
 	}
 
 	public void Initialize()
 	{
+		// Going to the background schedules one reminder per timing; starting or coming back cancels
+		// them.
+		Observable.EveryApplicationPause().StartWith(false).Subscribe(paused => {
+			if (paused)
+				SetLocalNotifications(m_messageTimings.Select((seconds, i) => new Message(TimeSpan.FromSeconds(seconds), localization.Text("CODE.Notification.Reminder" + i + ".Text"))).ToList());
+			else
+				CancelLocalNotifications();
+		}).AddTo(root);
 	}
 
 	public void CancelLocalNotifications () 

@@ -15,6 +15,7 @@ public class TownUpgradeManager : MonoBehaviour
 {
 	[Inject] private PlayerUpgrades playerUpgrades;
 	[Inject] private PlayerData playerData;
+	[Inject] private GameService gameService;
 
 	public GameObject UpgradeNotification;
 
@@ -45,5 +46,20 @@ public class TownUpgradeManager : MonoBehaviour
 
 		notificationVisible.SubscribeToActive(UpgradeNotification).AddTo(this);
 
+	}
+
+	// The menu's buttons: the next coin item is paid in coins, the next love item in love.
+	public void BuyNextCoinItem()
+	{
+		gameService.BuyWithGold(playerUpgrades.NextCoinItem.Value.price, () => playerData.CoinUpgrades.Value++);
+	}
+
+	public void BuyNextLoveItem()
+	{
+		playerUpgrades.IsAllowedToBuyNextLoveItem.Take(1).Where(allowed => allowed).Subscribe(_ =>
+		{
+			playerData.Love.Value -= playerUpgrades.NextLoveItem.Value.price;
+			playerData.LoveUpgrades.Value++;
+		});
 	}
 }

@@ -38,8 +38,10 @@ public class CollectionTests {
 			player.PrestigeMoney.Value = 100;
 			var screen = game.Screen<CharacterCollectionManager>(c => c.Container = new GameObject("Cards"));
 			game.Frames(1);
-			Assert.Equal(6, screen.Container.transform.childCount);
-			var card = screen.Container.GetComponentsInChildren<CharacterStateInstaller>().First(i => i.CharacterStates.Value == cs && i.GetComponentInChildren<CharacterInfoManager>() != null);
+			var cards = screen.Container.GetComponentsInChildren<CharacterStateInstaller>(true);
+			Assert.Equal(6, cards.Length);
+			Assert.Equal(player.CharacterStates, cards.Where(c => c.gameObject.activeSelf).Select(c => c.CharacterStates.Value));
+			var card = cards.Single(c => c.gameObject.activeSelf && c.CharacterStates.Value == cs);
 			var info = card.GetComponentInChildren<CharacterInfoManager>();
 			Assert.Equal("1", info.LevelText.text);
 			Assert.Equal("12", info.UpgradePriceText.text);
@@ -48,7 +50,7 @@ public class CollectionTests {
 			var boosters = card.GetComponentInChildren<CharacterBoosterDescriptionManager>().UpgradeInfoTexts;
 			Assert.Equal("50 profit for shops", boosters[0].text);
 
-			info.UpgradeCharacter();
+			info.UpgradeButton.onClick.Invoke();
 			game.Frames(1);
 			Assert.Equal(2, cs.Level.Value);
 			Assert.Equal(new BigDouble(88), player.PrestigeMoney.Value);
@@ -58,10 +60,12 @@ public class CollectionTests {
 			CharacterRetirement retired = null;
 			game.Get<CharacterRunner>().CharacterRetirements.Subscribe(r => retired = r);
 			player.Gems.Value = game.Get<GameSettings>().CharacterRetireGemCost + 5;
-			info.Retire();
+			card.transform.Find("Info/Retire").GetComponent<Button>().onClick.Invoke();
 			Assert.Equal(0, cs.Level.Value);
 			Assert.Equal(5, player.Gems.Value);
 			Assert.Equal(2, retired.previousLevel);
+			Assert.False(card.gameObject.activeSelf);
+			Assert.Equal(player.CharacterStates, cards.Where(c => c.gameObject.activeSelf).Select(c => c.CharacterStates.Value));
 		}
 	}
 
@@ -91,7 +95,7 @@ public class CollectionTests {
 			info.UpgradeCharacter();
 			Assert.Equal(10, cs.Level.Value);
 
-			var locked = Card(game, Character(game, 2, 0)).GetComponentInChildren<CharacterInfoManager>();
+			var locked = Card(game, Character(game, 2, 0)).GetComponentInChildren<CharacterInfoManager>(true);
 			game.Frames(1);
 			Assert.False(locked.UpgradeButton.interactable);
 		}

@@ -181,10 +181,11 @@ public class EconomyTests {
 
 	// Job 5
 	[Fact]
-	public void TownUpgradesMultiplyProfitCutRoundTimeAndShowTheBadge() {
+	public void TownUpgradesAreBoughtMultiplyProfitCutRoundTimeAndShowTheBadge() {
 		using (var game = new GameFixture()) {
 			var player = game.Get<PlayerData>();
 			var runner = game.Get<GameService>().EconomyRunners[0];
+			var upgrades = game.Get<PlayerUpgrades>();
 			var badge = new GameObject("Badge");
 			var town = game.Screen<TownUpgradeManager>(t => t.UpgradeNotification = badge);
 			Assert.False(badge.activeSelf);
@@ -193,12 +194,26 @@ public class EconomyTests {
 			town.gameObject.SetActive(false);
 			Assert.False(badge.activeSelf);
 
-			player.CoinUpgrades.Value = 2;
-			player.LoveUpgrades.Value = 1;
-			player.Love.Value = 200;
-			Assert.False(badge.activeSelf);
-			Assert.Equal(Big(5 * 2 * 1.5 * 3), runner.currentRoundProfit.Value);
+			town.gameObject.SetActive(true);
+			town.BuyNextCoinItem();
+			Assert.Equal(Big(10), runner.currentRoundProfit.Value);
+			Assert.Equal(Big(300), upgrades.NextCoinItem.Value.price);
+			town.BuyNextCoinItem();
+			Assert.Equal(1, player.CoinUpgrades.Value);
+			player.Money.Value = 300;
+			town.BuyNextCoinItem();
+			Assert.Equal(Big(0), player.Money.Value);
 			Assert.Equal(16000000, runner.fullRoundLength.Value);
+
+			player.Love.Value = 250;
+			town.BuyNextLoveItem();
+			Assert.Equal(0, player.LoveUpgrades.Value);
+			game.Seconds(1.1f);
+			player.TutorialStep.Value = game.Get<Economies>().PlayerGoals.FindIndex(goal => goal.ID == "LoveUpgrade1");
+			town.BuyNextLoveItem();
+			Assert.Equal(1, player.LoveUpgrades.Value);
+			Assert.Equal(Big(200), player.Love.Value);
+			Assert.Equal(Big(5 * 2 * 1.5 * 3), runner.currentRoundProfit.Value);
 		}
 	}
 

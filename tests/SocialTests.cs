@@ -197,7 +197,18 @@ public class SocialTests {
 	[Fact]
 	public void FacebookLoginBringsFriendsIntoTheCityAndTheirBonusIntoProfit() {
 		using (var game = new GameFixture()) {
-			var facebook = Screen<FacebookManager>(game, f => { f.SocialCar1 = new GameObject("Car1"); f.SocialCar1.SetActive(false); });
+			var pictures = new[] { GameFixture.UI<Image>("Car1"), GameFixture.UI<Image>("Car2") };
+			var facebook = Screen<FacebookManager>(game, f => {
+				f.SocialCar1 = pictures[0].gameObject;
+				f.SocialCar2 = pictures[1].gameObject;
+				for (var i = 0; i < 2; i++) {
+					pictures[i].gameObject.SetActive(false);
+					var car = pictures[i].gameObject.AddComponent<SocialCarProfilePic>();
+					car.Facebook = f;
+					car.ProfilePic = pictures[i];
+					car.CarIndex = i;
+				}
+			});
 			var lot = game.Get<GameService>().EconomyRunners[0];
 			lot.myState.ConstructionLevel.Value = 20;
 			game.Frames(1);
@@ -212,9 +223,10 @@ public class SocialTests {
 			Assert.Equal(Math.Round(profit * 1.1), lot.currentRoundProfit.Value.ToDouble());
 			Assert.Equal(Menu.MailboxPopup, game.Get<UIState>().MenuOpen.Value);
 			Assert.True(facebook.SocialCar1.activeSelf);
-			var picture = GameFixture.UI<Image>();
-			facebook.ChangeProfilePic(picture, 0);
-			Assert.NotNull(picture.sprite);
+			Assert.NotNull(pictures[0].sprite);
+			game.Frames(150);
+			Assert.True(facebook.SocialCar2.activeSelf);
+			Assert.NotNull(pictures[1].sprite);
 			facebook.Apprequest();
 			Assert.Equal(new[] { "100004", "100005" }, FB.SentRequests.Single().To);
 			facebook.Logout();
@@ -295,19 +307,18 @@ public class SocialTests {
 
 	// Job 34
 	[Fact]
-	public void NotificationsAreScheduledOnlyOnceThePlayerAllowsThem() {
+	public void RemindersAreScheduledInTheBackgroundOnceThePlayerAllowsThem() {
 		AndroidNotifications.Scheduled.Clear();
 		using (var game = new GameFixture()) {
-			var notifications = game.Get<NotificationService>();
-			var messages = new List<Message> { new Message(TimeSpan.FromHours(1), "Profits are waiting"), new Message(TimeSpan.FromHours(8), "Your city misses you") };
-			notifications.SetLocalNotifications(messages);
+			PlayerLoop.Pause(true);
 			Assert.Empty(AndroidNotifications.Scheduled);
-			notifications.RequestPermissionForNotifications();
-			notifications.SetLocalNotifications(messages);
-			Assert.Equal(new[] { 0, 1 }, AndroidNotifications.Scheduled.Select(n => n.Id));
+			PlayerLoop.Pause(false);
+			game.Get<NotificationService>().RequestPermissionForNotifications();
+			PlayerLoop.Pause(true);
+			Assert.Equal(new[] { 0, 1, 2 }, AndroidNotifications.Scheduled.Select(n => n.Id));
 			Assert.Equal(TimeSpan.FromHours(8), AndroidNotifications.Scheduled[1].Delay);
-			Assert.Equal("Your city misses you", AndroidNotifications.Scheduled[1].Body);
-			notifications.CancelLocalNotifications();
+			Assert.Equal("Your city misses you.", AndroidNotifications.Scheduled[1].Body);
+			PlayerLoop.Pause(false);
 			Assert.Empty(AndroidNotifications.Scheduled);
 		}
 	}

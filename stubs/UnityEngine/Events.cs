@@ -1,4 +1,5 @@
-// Stand-in for Unity's UnityEvent and UnityAction (not the real engine): runtime listeners only.
+// Stand-in for Unity's UnityEvent and UnityAction (not the real engine): runtime listeners, and the persistent calls
+// (target and method name) that a prefab stores for a UnityEvent, called before them.
 using System;
 using System.Collections.Generic;
 
@@ -8,12 +9,25 @@ namespace UnityEngine.Events
 	public delegate void UnityAction<T0>(T0 arg0);
 
 	[Serializable]
+	public class PersistentCall
+	{
+		public Object m_Target;
+		public string m_MethodName;
+	}
+
+	[Serializable]
 	public class UnityEvent
 	{
+		[SerializeField] PersistentCall[] m_PersistentCalls = new PersistentCall[0];
 		readonly List<UnityAction> m_Calls = new List<UnityAction>();
 		public void AddListener(UnityAction call) { m_Calls.Add(call); }
 		public void RemoveListener(UnityAction call) { m_Calls.Remove(call); }
-		public void Invoke() { foreach (var c in m_Calls.ToArray()) c(); }
+
+		public void Invoke()
+		{
+			foreach (var p in m_PersistentCalls) p.m_Target.GetType().GetMethod(p.m_MethodName).Invoke(p.m_Target, null);
+			foreach (var c in m_Calls.ToArray()) c();
+		}
 	}
 
 	[Serializable]
