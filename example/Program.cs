@@ -5,12 +5,15 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 
 /// <summary>
-/// Starts the game as Unity would: loads "Main", runs frames in real time for the seconds given, then
-/// pauses and quits the application (which saves).
+/// Starts the game as Unity would: serves the cloud-save stand-in where GameSettings.CloudSyncUrl points,
+/// loads "Main", runs frames in real time for the seconds given, then pauses and quits the application
+/// (which saves).
 /// </summary>
 public static class Program {
 	public static void Main(string[] args) {
 		var seconds = args.Length > 0 ? double.Parse(args[0], CultureInfo.InvariantCulture) : 10;
+		var cloudSaves = new CloudSaveServer(new Uri(new GameSettings().CloudSyncUrl).Port);
+		cloudSaves.Start();
 		MainScene.Register();
 		SceneManager.LoadScene("Main");
 		PlayerLoop.RunRealTime(seconds);
@@ -20,5 +23,6 @@ public static class Program {
 			+ ", profit waiting " + string.Join(" ", player.CityState.Select(l => l.AccumulatedProfit.Value.ToString(2))));
 		PlayerLoop.Pause(true);
 		PlayerLoop.Quit();
+		cloudSaves.Stop();
 	}
 }

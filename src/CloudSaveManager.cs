@@ -29,6 +29,11 @@ public class CloudSaveManager
 	[Inject]
 	void Init() {
 		cloudSyncEvents = new Subject<SyncConflictResolved>();
+		// The synced save is already on disk: the scene reloads from it without saving over it.
+		reloadScene.Where(reload => reload).Subscribe(_ => {
+			UpdateTimeFromLatestSeenTimestamp();
+			UnityEngine.SceneManagement.SceneManager.LoadScene("Main");
+		});
 	}
 
 	/// <summary>

@@ -13,6 +13,7 @@ public class FacebookManager : MonoBehaviour
 	[Inject] UIState uiState;
 	[Inject] LocalizationService loc;
 	[Inject] CloudSaveManager cloudSaveManager;
+	[Inject] PlayerXpRunner playerXp;
 
 	public GameObject FacebookLoginButton;
 	public GameObject PopulationButton;
@@ -80,14 +81,15 @@ public class FacebookManager : MonoBehaviour
 			.Subscribe(showCar2 => SocialCar2.SetActive(showCar2))
 			.AddTo(this);
 
-		// Every click source re-subscribes to the login state, so the menu opens once login
+		// The latest click source listens to the login state, so the menu opens once login
 		// succeeds, not at the moment of the click.
-		LoginButtonClickedFrom.SelectMany(_ => fb.IsLoggedToFacebook)
+		LoginButtonClickedFrom.Select(_ => fb.IsLoggedToFacebook).Switch()
 			.Where (logged => logged)
 			.Subscribe (_ => {
 				if (LoginButtonClickedFrom.Value == "CloudSync")
 				{
 					uiState.MenuOpen.Value = Menu.CloudSyncPopup;
+					AutoCloudSyncOnConnect();
 				}
 			else if (LoginButtonClickedFrom.Value == "MailboxPopup")
 				{
@@ -96,7 +98,6 @@ public class FacebookManager : MonoBehaviour
 				else if (LoginButtonClickedFrom.Value == "Population")
 				{
 					uiState.MenuOpen.Value = Menu.Population;
-					// Only the Population entry point checks for a cloud-save conflict.
 					CheckCloudSyncOnConnect();
 				}
 			}).AddTo (this);
@@ -123,6 +124,21 @@ public class FacebookManager : MonoBehaviour
 				{
 					player.CloudSyncConflict.Value = true;
 				}
+			})
+			.AddTo(this);
+	}
+
+	/// <summary>
+	/// Another install's save without newer local progress here is taken over and the scene reloads
+	/// with it; newer local progress is flagged as a conflict.
+	/// </summary>
+	private void AutoCloudSyncOnConnect()
+	{
+		cloudSaveManager.AutoCloudSync(player, playerXp.LevelOf, PlayerData.CloudSaveOffsetAdjuster, () => {})
+			.CatchIgnore((System.Exception e) => {})
+			.Subscribe(result => {
+				if (result == AutoSyncResult.AUTOSYNCED_FROM_CLOUD) cloudSaveManager.reloadScene.Value = true;
+				else if (result == AutoSyncResult.LOCAL_PROGRESS_CONFLICT) player.CloudSyncConflict.Value = true;
 			})
 			.AddTo(this);
 	}

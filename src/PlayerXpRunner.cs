@@ -43,6 +43,14 @@ public class PlayerXpRunner
         }).AddTo(root);
     }
 
+    /// <summary>
+    /// The level of a player's experience, as PlayerLevel reads it, for a cloud save too.
+    /// </summary>
+    public int LevelOf(BaseData player)
+    {
+        return levels.Last(l => l.Xp <= ((PlayerData)player).Experience.Value).Level;
+    }
+
     int XpFor(PlayerXpSource source)
     {
         int xp;

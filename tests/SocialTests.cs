@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Reflection;
 using Area730.Notifications;
 using Big;
@@ -41,15 +40,34 @@ public class SocialTests {
 		return mailbox;
 	}
 
-	static T Await<T>(IObservable<T> source) {
-		var done = false;
-		var value = default(T);
-		Exception error = null;
-		UniRx.Observable.Subscribe(source, v => value = v, e => { error = e; done = true; }, () => done = true);
-		for (var i = 0; i < 100 && !done; i++) PlayerLoop.RunRealTime(0.05);
-		if (error != null) throw error;
-		Assert.True(done, "no answer from the cloud");
-		return value;
+	static void Until(Func<bool> done) {
+		for (var i = 0; i < 100 && !done(); i++) PlayerLoop.RunRealTime(0.05);
+		Assert.True(done(), "no answer from the cloud");
+	}
+
+	/// <summary>A game whose cloud saves go to a cloud-save stand-in of its own.</summary>
+	static void WithCloud(Action<GameFixture, CloudSaveServer> test) {
+		var server = new CloudSaveServer();
+		server.Start();
+		MNPopup.Shown.Clear();
+		try {
+			using (var game = new GameFixture()) {
+				game.Get<GameSettings>().CloudSyncUrl = server.Url;
+				test(game, server);
+			}
+		} finally {
+			server.Stop();
+			MNPopup.Shown.Clear();
+		}
+	}
+
+	/// <summary>The player's save as another install uploaded it, changed.</summary>
+	static void CloudSaveOfAnotherInstall(GameFixture game, CloudSaveServer server, Action<PlayerData> change) {
+		var saveLoad = game.Get<SaveLoad>();
+		var tablet = (PlayerData)saveLoad.JSONToBaseData(saveLoad.BaseDataToJSON(game.Get<PlayerData>()));
+		tablet.originatorId = "tablet";
+		change(tablet);
+		server.PutEnvelope(game.Get<GameSettings>().FacebookAppId, "100001", game.Get<CloudSaveManager>().BaseDataToCloudJSON(tablet).ToString());
 	}
 
 	static List<string> Events(Action act) {
@@ -123,74 +141,60 @@ public class SocialTests {
 
 	// Job 31
 	[Fact]
-	public void CloudSaveUploadsAndAutoSyncsAnotherDevicesProgress() {
-		var server = new CloudSaveServer();
-		server.Start();
-		try {
-			using (var game = new GameFixture()) {
-				var settings = game.Get<GameSettings>();
-				var cloud = game.Get<CloudSaveManager>();
-				var saveLoad = game.Get<SaveLoad>();
-				var player = game.Get<PlayerData>();
-				settings.CloudSyncUrl = server.Url;
-				game.Get<FacebookService>().Login("test");
-				Assert.Equal(HttpStatusCode.OK, Await(cloud.SaveToCloud(player)));
-				Assert.Contains(player.originatorId, server.GetEnvelope(settings.FacebookAppId, "100001"));
-				var tablet = (PlayerData)saveLoad.JSONToBaseData(saveLoad.BaseDataToJSON(player));
-				tablet.originatorId = "tablet";
-				tablet.Money.Value = 5000;
-				server.PutEnvelope(settings.FacebookAppId, "100001", cloud.BaseDataToCloudJSON(tablet).ToString());
-				var result = Await(cloud.AutoCloudSync(player, p => 1, PlayerData.CloudSaveOffsetAdjuster, () => { }));
-				Assert.Equal(AutoSyncResult.AUTOSYNCED_FROM_CLOUD, result);
-				var onDisk = (PlayerData)saveLoad.Load();
-				Assert.Equal((BigDouble)5000, onDisk.Money.Value);
-				Assert.Equal("select_cloud_progress_auto_init", onDisk.LastSavedBy);
-			}
-		} finally {
-			server.Stop();
-		}
+	public void PauseUploadsAndALoginFromTheCloudSyncPopupReloadsAnotherInstallsNewerSave() {
+		WithCloud((game, server) => {
+			var settings = game.Get<GameSettings>();
+			var id = game.Get<PlayerData>().originatorId;
+			var facebook = Screen<FacebookManager>(game);
+			game.Frames(1);
+			facebook.Login();
+			PlayerLoop.Pause(true);
+			Until(() => server.GetEnvelope(settings.FacebookAppId, "100001") != null);
+			Assert.Contains(id, server.GetEnvelope(settings.FacebookAppId, "100001"));
+			PlayerLoop.Pause(false);
+			facebook.Logout();
+			CloudSaveOfAnotherInstall(game, server, tablet => tablet.Money.Value = 5000);
+			facebook.SetLoginButtonClicked("CloudSync");
+			facebook.Login();
+			Until(() => MainScene.Context.Container != game.Container);
+			game.Container = MainScene.Context.Container;
+			game.Get<GameSettings>().CloudSyncUrl = server.Url;
+			var synced = game.Get<PlayerData>();
+			Assert.Equal((BigDouble)5000, synced.Money.Value);
+			Assert.Equal(id, synced.originatorId);
+			PlayerLoop.Pause(true);
+			var onDisk = (PlayerData)game.Get<SaveLoad>().Load();
+			Assert.Equal((BigDouble)5000, onDisk.Money.Value);
+			Assert.Equal("pause", onDisk.LastSavedBy);
+		});
 	}
 
 	[Fact]
-	public void CloudConflictKeepsLocalProgressAndATooNewSaveAsksForAnUpdate() {
-		var server = new CloudSaveServer();
-		server.Start();
-		MNPopup.Shown.Clear();
-		try {
-			using (var game = new GameFixture()) {
-				var settings = game.Get<GameSettings>();
-				var cloud = game.Get<CloudSaveManager>();
-				var saveLoad = game.Get<SaveLoad>();
-				var player = game.Get<PlayerData>();
-				settings.CloudSyncUrl = server.Url;
-				var tablet = (PlayerData)saveLoad.JSONToBaseData(saveLoad.BaseDataToJSON(player));
-				tablet.originatorId = "tablet";
-				server.PutEnvelope(settings.FacebookAppId, "100001", cloud.BaseDataToCloudJSON(tablet).ToString());
-				var facebook = Screen<FacebookManager>(game);
-				game.Frames(1);
-				facebook.SetLoginButtonClicked("Population");
-				facebook.Login();
-				for (var i = 0; i < 100 && !player.CloudSyncConflict.Value; i++) PlayerLoop.RunRealTime(0.05);
-				Assert.True(player.CloudSyncConflict.Value);
-				Assert.Equal(Menu.Population, game.Get<UIState>().MenuOpen.Value);
-				CloudSaveManager.PlayerLevelDelegate level = p => 1;
-				Assert.Equal(AutoSyncResult.LOCAL_PROGRESS_CONFLICT, Await(cloud.AutoCloudSync(player, level, PlayerData.CloudSaveOffsetAdjuster, () => { })));
-				Await(cloud.SaveToCloud(player));
-				Assert.Equal(AutoSyncResult.WONT_UPDATE, Await(cloud.AutoCloudSync(player, level, PlayerData.CloudSaveOffsetAdjuster, () => { })));
-				tablet.SaveFileVersion = 6;
-				server.PutEnvelope(settings.FacebookAppId, "100001", cloud.BaseDataToCloudJSON(tablet).ToString());
-				var told = false;
-				Await(cloud.AutoCloudSync(player, level, PlayerData.CloudSaveOffsetAdjuster, () => told = true));
-				Assert.True(told);
-				var dialog = MNPopup.Shown.Single();
-				Assert.Equal("Update needed", dialog.title);
-				dialog.Press("Update");
-				Assert.Equal(settings.AndroidUpdateUrl, Application.OpenedURLs.Last());
-			}
-		} finally {
-			server.Stop();
-			MNPopup.Shown.Clear();
-		}
+	public void NewerLocalProgressIsAConflictAndATooNewCloudSaveAsksForAnUpdateOnce() {
+		WithCloud((game, server) => {
+			var player = game.Get<PlayerData>();
+			player.Money.Value = 777;
+			PlayerLoop.Pause(true);
+			PlayerLoop.Pause(false);
+			CloudSaveOfAnotherInstall(game, server, tablet => tablet.Money.Value = 5000);
+			var facebook = Screen<FacebookManager>(game);
+			game.Frames(1);
+			facebook.SetLoginButtonClicked("CloudSync");
+			facebook.Login();
+			Until(() => player.CloudSyncConflict.Value);
+			Assert.Equal(Menu.CloudSyncPopup, game.Get<UIState>().MenuOpen.Value);
+			Assert.Same(game.Container, MainScene.Context.Container);
+			Assert.Equal((BigDouble)777, ((PlayerData)game.Get<SaveLoad>().Load()).Money.Value);
+			facebook.Logout();
+			CloudSaveOfAnotherInstall(game, server, tablet => tablet.SaveFileVersion = 6);
+			facebook.Login();
+			Until(() => MNPopup.Shown.Count > 0);
+			PlayerLoop.RunRealTime(0.5);
+			var dialog = MNPopup.Shown.Single();
+			Assert.Equal("Update needed", dialog.title);
+			dialog.Press("Update");
+			Assert.Equal(game.Get<GameSettings>().AndroidUpdateUrl, Application.OpenedURLs.Last());
+		});
 	}
 
 	// Job 32
@@ -223,6 +227,24 @@ public class SocialTests {
 			Assert.Equal(profit, lot.currentRoundProfit.Value.ToDouble(), 4);
 			Assert.False(facebook.SocialCar1.activeSelf);
 		}
+	}
+
+	[Fact]
+	public void ALoginRunsItsHandlerOnlyForTheLatestLoginButton() {
+		WithCloud((game, server) => {
+			CloudSaveOfAnotherInstall(game, server, tablet => tablet.SaveFileVersion = 6);
+			var facebook = Screen<FacebookManager>(game);
+			game.Frames(1);
+			facebook.SetLoginButtonClicked("MailboxPopup");
+			facebook.Login();
+			facebook.Logout();
+			facebook.SetLoginButtonClicked("Population");
+			facebook.Login();
+			Until(() => MNPopup.Shown.Count > 0);
+			PlayerLoop.RunRealTime(0.5);
+			Assert.Single(MNPopup.Shown);
+			Assert.Single(server.RequestLog, r => r.StartsWith("GET "));
+		});
 	}
 
 	// Job 33
