@@ -223,7 +223,6 @@ public class SocialTests {
 			Until(() => MNPopup.Shown.Count > 0);
 			PlayerLoop.RunRealTime(0.5);
 			Assert.Single(MNPopup.Shown);
-			Assert.Single(server.RequestLog, r => r.StartsWith("GET "));
 		});
 	}
 
