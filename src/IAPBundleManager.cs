@@ -148,6 +148,8 @@ public class IAPBundleManager : MonoBehaviour
 		//Extra Rewards
 		for (int i = 0; i < 4; ++i)
 		{
+			if (iapItem.ExtraReward[i] == null)
+				continue;
 			SetupExtraOffer(iapItem.ExtraReward[i]);
 		}
 	}

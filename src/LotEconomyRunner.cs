@@ -302,7 +302,7 @@ public class LotEconomyRunner {
 				// tax-break multiplier minus one, but at least 1x, on top of the rounds already
 				// counted, so a 3x break adds 2x per round.
 				var readyRoundsTaxbreak = Mathf.Min(readyRounds, Mathf.FloorToInt(ticksAwayWithTaxbreak / fullRoundLength.Value));
-				var taxbreakBonusProfits = readyRoundsTaxbreak * currentRoundProfitIdle.Value * Math.Max(1.0f, taxbreakRunner.TaxbreakProfitMultiplier.Value - 1.0f);
+				var taxbreakBonusProfits = readyRoundsTaxbreak * currentRoundProfitIdle.Value * Math.Max(1.0f, settings.TaxbreakBonusX * player.DurableTaxbreakMultiplier.Value - 1.0f);
 				profits += taxbreakBonusProfits;
 			}
 		}

@@ -217,8 +217,9 @@ public class PrestigeRunner {
 	}
 
 	public void BuyRandomArtifact() {
+		if (UnlockedCharacters.Value >= AvailableSlots.Value)
+			return;
 		game.BuyWithPrestigeMoney(NextCharacterUnlockPrice.Value, "unlock_random_artifact", () => {
-			// Throws from Random.Range indexing when no character is locked.
 			var lockedStates = playerData.CharacterStates.Where(s => s.Level.Value <= 0).ToList();
 			var newEnabledCharacter = lockedStates[UnityEngine.Random.Range(0, lockedStates.Count)];
 			newEnabledCharacter.Level.Value += 1;

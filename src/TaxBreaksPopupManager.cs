@@ -60,11 +60,10 @@ public class TaxBreaksPopupManager : MonoBehaviour {
   }
 
   public void TryShowAd() {
-    // FindIndex returns -1 when no goal has this ID, making the target step 0.
+    // FindIndex returns -1 when no goal has this ID, so no step matches.
     var tutorialStepTax = economies.PlayerGoals.FindIndex(goal => goal.ID == "Taxbreaks1");
-    // On the step right after the tax goal, a missing ad still starts the boost through the runner
-    // instead of failing.
-    if (playerData.TutorialStep.Value == tutorialStepTax+1 && !adService.AdReady.Value) {
+    // At the tax goal, a missing ad still starts the boost through the runner instead of failing.
+    if (playerData.TutorialStep.Value == tutorialStepTax && !adService.AdReady.Value) {
       taxbreakRunner.TutorialStartWhenAdNotReady.SetValueAndForceNotify(true);
     } else {
       adService.ShowAd(AdPlacement.taxbreak);

@@ -114,6 +114,19 @@ public class CollectionTests {
 			prestige.BuyRandomArtifact();
 			Assert.Equal(1, prestige.UnlockedCharacters.Value);
 			Assert.Equal(new BigDouble(20), player.PrestigeMoney.Value);
+			player.PrestigeMoney.Value = 135;
+			prestige.BuyRandomArtifact();
+			// both slots full: nothing unlocks and the keys stay
+			prestige.BuyRandomArtifact();
+			Assert.Equal(2, prestige.UnlockedCharacters.Value);
+			Assert.Equal(new BigDouble(110), player.PrestigeMoney.Value);
+			// every character unlocked, with slots to spare
+			player.ExtraCharacterSlots.Value = 2;
+			prestige.BuyRandomArtifact();
+			Assert.Equal(3, prestige.UnlockedCharacters.Value);
+			player.PrestigeMoney.Value = 275;
+			prestige.BuyRandomArtifact();
+			Assert.Equal(new BigDouble(275), player.PrestigeMoney.Value);
 		}
 	}
 

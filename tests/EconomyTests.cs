@@ -238,8 +238,8 @@ public class EconomyTests {
 				var welcome = WelcomeBack(game);
 				game.Frames(1);
 				Assert.Equal(0f, player.TaxbreakTimer.Value);
-				Assert.Equal(Big(5 + 1800 * 5 + 300 * 5), player.CityState[0].AccumulatedProfit.Value);
-				Assert.Equal("10.5K", Text(welcome, "GoldEarnedText"));
+				Assert.Equal(Big(5 + 1800 * 5 + 300 * 5 * 2), player.CityState[0].AccumulatedProfit.Value);
+				Assert.Equal("12.0K", Text(welcome, "GoldEarnedText"));
 				Assert.Equal("Double it!", Text(welcome, "m_doubleText"));
 				AdLoaded(game, welcome);
 			}
@@ -260,12 +260,12 @@ public class EconomyTests {
 			game.Skip(TimeSpan.FromHours(1));
 			PlayerLoop.Pause(false);
 			game.Frames(3);
-			Assert.Equal(Big(5 + 5), lot.AccumulatedProfit.Value);
+			Assert.Equal(Big(5 + 5 * 2), lot.AccumulatedProfit.Value);
 			Assert.Equal(0, lot.Started.Value);
 			AdLoaded(game, welcome);
 			welcome.DoubleButtonClicked();
 			game.Seconds(0.5f);
-			Assert.Equal(Big(20), lot.AccumulatedProfit.Value);
+			Assert.Equal(Big(30), lot.AccumulatedProfit.Value);
 
 			var period = TimeSpan.FromMinutes(55).Ticks;
 			var wait = (TimeSpan.FromMinutes(20.5).Ticks - game.Get<TimeService>().NowTicks() % period + period) % period;
@@ -278,7 +278,7 @@ public class EconomyTests {
 			AdLoaded(game, welcome);
 			welcome.DoubleButtonClicked();
 			game.Seconds(0.5f);
-			Assert.Equal(Big(60), lot.AccumulatedProfit.Value);
+			Assert.Equal(Big(90), lot.AccumulatedProfit.Value);
 		}
 	}
 

@@ -113,20 +113,24 @@ public class EventsTests {
 		}
 	}
 
+	static TaxBreaksPopupManager TaxBreaksPopup(GameFixture game) {
+		return game.Screen<TaxBreaksPopupManager>(p => {
+			p.InActiveMultiplier = GameFixture.UI<Text>();
+			p.InActiveDuration = GameFixture.UI<Text>();
+			p.TaxbreakMultiplierText = GameFixture.UI<Text>();
+			p.TaxbreakExtendPopupTimerText = GameFixture.UI<Text>();
+			p.TaxbreakExtendPopupDescriptionText = GameFixture.UI<Text>();
+			p.TaxbreakActiveButton = new GameObject("Active");
+			p.TaxbreakInActiveButton = new GameObject("InActive");
+		});
+	}
+
 	// Job 9
 	[Fact]
 	public void TaxBreakAdStartsTheBoostThatMultipliesProfitAndCountsDown() {
 		using (var game = new GameFixture()) {
 			var player = game.Get<PlayerData>();
-			var popup = game.Screen<TaxBreaksPopupManager>(p => {
-				p.InActiveMultiplier = GameFixture.UI<Text>();
-				p.InActiveDuration = GameFixture.UI<Text>();
-				p.TaxbreakMultiplierText = GameFixture.UI<Text>();
-				p.TaxbreakExtendPopupTimerText = GameFixture.UI<Text>();
-				p.TaxbreakExtendPopupDescriptionText = GameFixture.UI<Text>();
-				p.TaxbreakActiveButton = new GameObject("Active");
-				p.TaxbreakInActiveButton = new GameObject("InActive");
-			});
+			var popup = TaxBreaksPopup(game);
 			game.Seconds(1);
 			var lot = game.Get<GameService>().EconomyRunners[0];
 			var profit = lot.currentRoundProfit.Value;
@@ -164,6 +168,35 @@ public class EventsTests {
 			watch();
 			watch();
 			Assert.Equal(160f, player.TaxbreakTimer.Value);
+		}
+	}
+
+	[Fact]
+	public void AtTheTaxBreakGoalTheBoostStartsWithoutAnAdAndOnlyThere() {
+		using (var game = new GameFixture()) {
+			var player = game.Get<PlayerData>();
+			var runner = game.Get<TaxbreakRunner>();
+			var popup = TaxBreaksPopup(game);
+			var ads = game.Get<AdService>();
+			// Vungle never has an ad in this build
+			ads.ForcedProviders.Value = new List<AdProvider> { game.Container.ResolveAll<AdProvider>().First(p => p.GetId() == AdNetwork.Vungle) };
+			var step = game.Get<Economies>().PlayerGoals.FindIndex(goal => goal.ID == "Taxbreaks1");
+			// the tutorial's first goal comes a second after the start
+			game.Seconds(1.5f);
+			player.TutorialStep.Value = step;
+			game.Seconds(1.5f);
+			Assert.False(ads.AdReady.Value);
+			popup.TryShowAd();
+			game.Seconds(0.5f);
+			Assert.True(runner.TaxbreakEventOn.Value);
+			Assert.Equal(1, player.LifetimeTaxbreaks.Value);
+
+			player.TaxbreakTimer.Value = 0;
+			player.TutorialStep.Value = step + 1;
+			popup.TryShowAd();
+			game.Seconds(0.5f);
+			Assert.False(runner.TaxbreakEventOn.Value);
+			Assert.Equal(1, player.LifetimeTaxbreaks.Value);
 		}
 	}
 

@@ -10,7 +10,7 @@ using Xunit;
 using static GameFixture;
 
 public class StoreTests {
-	const string Bundle1 = "com.selnevan.city.bundle1", Bundle2 = "com.selnevan.city.bundle2";
+	const string Bundle1 = "com.selnevan.city.bundle1", Bundle2 = "com.selnevan.city.bundle2", Bundle3 = "com.selnevan.city.bundle3";
 
 	static AdProvider Provider(GameFixture game, AdNetwork network) {
 		return game.Container.ResolveAll<AdProvider>().First(p => p.GetId() == network);
@@ -116,7 +116,7 @@ public class StoreTests {
 		using (var game = new GameFixture()) {
 			var player = game.Get<PlayerData>();
 			player.IAPBundleTimeStamp.Value = game.Get<TimeService>().NowTicks() + TimeSpan.TicksPerHour;
-			player.NextIAPBundleID.Value = Bundle2;
+			player.NextIAPBundleID.Value = Bundle3;
 			var owned = game.Screen<IAPBundleSetActive>(s => { Set(s, "m_bundleID", Bundle2); Set(s, "m_setActive", false); });
 			var areas = new[] { "m_mainOffer", "m_extraOffers", "m_bonusOffers", "m_oldPrice" }.ToDictionary(n => n, n => new GameObject(n));
 			var texts = new[] { "m_timer", "m_cost", "m_bundleName", "m_bundleDesc", "m_bundleSave" }.ToDictionary(n => n, n => GameFixture.UI<Text>(n));
@@ -127,6 +127,11 @@ public class StoreTests {
 				Set(m, "m_prefabExtraGem", OfferItem());
 				Set(m, "m_prefabExtraRainbow", new GameObject("Rainbow"));
 			});
+			game.Frames(2);
+			// bundle 3 has one extra, the others are empty
+			Assert.Equal("Better carnival rewards for good", texts["m_bundleDesc"].text);
+			Assert.Equal("100", Amount(areas["m_extraOffers"]));
+			player.NextIAPBundleID.Value = Bundle2;
 			game.Frames(2);
 			Assert.Equal("Bigger tax breaks for good", texts["m_bundleDesc"].text);
 			Assert.Equal("$0.99", texts["m_cost"].text);
