@@ -303,7 +303,7 @@ public class LotEconomyRunner {
 				// round.
 				// No more tax-break rounds than the rounds counted.
 				var readyRoundsTaxbreak = Mathf.Min(readyRounds, Mathf.FloorToInt(ticksAwayWithTaxbreak / fullRoundLength.Value));
-				var taxbreakBonusProfits = readyRoundsTaxbreak * currentRoundProfitIdle.Value * Math.Max(1.0f, taxbreakRunner.TaxbreakProfitMultiplier.Value - 1.0f);
+				var taxbreakBonusProfits = readyRoundsTaxbreak * currentRoundProfitIdle.Value * Math.Max(1.0f, settings.TaxbreakBonusX * player.DurableTaxbreakMultiplier.Value - 1.0f);
 				profits += taxbreakBonusProfits;
 			}
 		}
