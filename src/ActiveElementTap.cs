@@ -4,7 +4,7 @@ using Zenject;
 
 /// <summary>
 /// The tap script of an active-element prefab: a tap collects the element's weighted reward, which
-/// flies from here to the HUD, and removes the element.
+/// flies from here to the HUD, and hides the element, destroyed once the reward has left it.
 /// </summary>
 public class ActiveElementTap : MonoBehaviour, IPointerDownHandler
 {
@@ -16,6 +16,8 @@ public class ActiveElementTap : MonoBehaviour, IPointerDownHandler
     public void OnPointerDown(PointerEventData eventData)
     {
         activeElements.CollectReward(transform, false, ElementType);
-        Destroy(gameObject);
+        // HudManager sends the reward's particles from here, one a frame for up to ten frames.
+        gameObject.SetActive(false);
+        Destroy(gameObject, 1f);
     }
 }

@@ -3,8 +3,7 @@ using Big;
 using UnityEngine;
 
 /// <summary>
-/// The game's tuning values. Times are in seconds unless named otherwise, kept short so a session
-/// shows every feature within minutes.
+/// The game's tuning values. Times are in seconds unless named otherwise.
 /// </summary>
 public class GameSettings : BaseSettings {
 	// Servers and store
@@ -49,10 +48,10 @@ public class GameSettings : BaseSettings {
 
 	// Tax breaks
 	public float TaxbreakBonusX = 3f;
-	public float TaxbreakDuration = 60f;
-	public float TaxbreakExtendTime = 30f;
-	public float TaxbreakMaxDuration = 120f;
-	public float NewsEventTaxbreakMaxDuration = 240f;
+	public float TaxbreakDuration = 7200f;
+	public float TaxbreakExtendTime = 3600f;
+	public float TaxbreakMaxDuration = 14400f;
+	public float NewsEventTaxbreakMaxDuration = 28800f;
 
 	// Gifting and Facebook
 	public int GiftSendCooldown = 120;

@@ -4,10 +4,11 @@ using UniRx;
 using Zenject;
 
 /// <summary>
-/// Sessions and play time. A session starts with the game and again when the app comes back after
-/// a long break. appComesForeground fires for each subscriber at once (the start) and on every
-/// resume; offline earnings (TaxbreakRunner, LotEconomyRunner) are computed then from
-/// TicksSinceLastSave, the save being written on pause.
+/// Sessions and play time. A session starts with the game (on its first frame, once the scene's
+/// services are made and listen) and again when the app comes back after a long break.
+/// appComesForeground fires for each subscriber at once (the start) and on every resume; offline
+/// earnings (TaxbreakRunner, LotEconomyRunner) are computed then from TicksSinceLastSave, the save
+/// being written on pause.
 /// </summary>
 public class SessionService {
 	const long NEW_SESSION_AFTER_TICKS = 5 * TimeSpan.TicksPerMinute;
@@ -27,7 +28,7 @@ public class SessionService {
 		newUser = Observable.Return(data.SessionNumber.Value == 0);
 		appComesForeground = Observable.EveryApplicationPause().Where(paused => !paused).Select(_ => true).StartWith(true);
 		playingSince = timeService.NowTicks();
-		startSession();
+		Observable.NextFrame().Subscribe(_ => startSession()).AddTo(root);
 
 		Observable.EveryApplicationPause().Subscribe(paused => {
 			var now = timeService.NowTicks();

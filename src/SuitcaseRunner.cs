@@ -49,10 +49,12 @@ public class SuitcaseRunner
 	[Inject]
 	void Init() {
 		contents = SuitcaseContent.Parse().ToDictionary(c => c.Type, c => c);
-		HasSuitcases = playerData.UnopenedSuitcases.CombineLatest(playerData.UnopenedGoldenSuitcases, (n, g) => n + g > 0);
+		HasSuitcases = new IObservable<int>[] { playerData.UnopenedSuitcases, playerData.UnopenedSilverSuitcases, playerData.UnopenedGoldenSuitcases, playerData.UnopenedDiamondSuitcases }
+			.CombineLatest((a, b) => a + b).Select(count => count > 0);
 		tutorialRunner.TutorialSuitcaseFound.Subscribe(Found).AddTo(root);
 		ads.AdsWatched.Where(_ => UnityEngine.Random.value < adSuitcaseChance()).Subscribe(_ => Found(SuitcaseSource.Ads)).AddTo(root);
-		uiState.ShowingSequence.Where(showing => !showing).Subscribe(_ => playSequences()).AddTo(root);
+		// A frame later: the sequence that ends clears the flag before it hides its object and destroys its icons.
+		uiState.ShowingSequence.Where(showing => !showing).DelayFrame(1).Subscribe(_ => playSequences()).AddTo(root);
 	}
 
 	public void Found(SuitcaseSource source) {
@@ -74,8 +76,16 @@ public class SuitcaseRunner
 		openFound(playerData.UnopenedSuitcases, SuitcaseType.Normal, null);
 	}
 
+	public void StartOpeningFoundSilverSequence() {
+		openFound(playerData.UnopenedSilverSuitcases, SuitcaseType.Silver, null);
+	}
+
 	public void StartOpeningFoundGoldenSequence() {
 		openFound(playerData.UnopenedGoldenSuitcases, SuitcaseType.Golden, null);
+	}
+
+	public void StartOpeningFoundDiamondSequence() {
+		openFound(playerData.UnopenedDiamondSuitcases, SuitcaseType.Diamond, null);
 	}
 
 	public void StartOpeningBoughtNormalSequence() {

@@ -52,11 +52,12 @@ public class UnityIAPs : IStoreListener
 		var iaps = IAPService.CurrentInstance;
 		var state = new IAPTransactionState(IAPService.Items[e.purchasedProduct.definition.id], e.purchasedProduct.transactionID);
 
+		// Ended first: ending closes the open menu, and completion opens the thank-you popup.
+		EndPurchase(iaps);
 		iaps.IAPCompleted.Value = state;
 		if (e.purchasedProduct.hasReceipt)
 		{	iaps.IAPValidated.Value = state;
 		}
-		EndPurchase(iaps);
 		return PurchaseProcessingResult.Complete;
 	}
 

@@ -179,6 +179,22 @@ public class CollectionTests {
 			Assert.Equal(0, player.UnopenedGoldenSuitcases.Value);
 			Assert.Equal(blueprints + 25, Blueprints(player));
 
+			// Silver and diamond suitcases come as rewards (daily rewards, bundles) and have their own buttons.
+			var rewards = game.Get<RewardService>();
+			rewards.AddResourceReward(Reward.parseReward("addToSilverSuitcasesX1"), IncomeType.IAP);
+			rewards.AddResourceReward(Reward.parseReward("addToDiamondSuitcasesX1"), IncomeType.IAP);
+			Assert.True(badge.gameObject.activeSelf);
+			var silver = SuitcaseScreen<SilverSuitcaseManager>(game);
+			var diamond = SuitcaseScreen<DiamondSuitcaseManager>(game);
+			game.Frames(1);
+			Assert.Equal("1", TextOf(silver, "SuitcaseAmountBadgeText").text);
+			silver.Open();
+			diamond.Open();
+			Assert.Equal(0, player.UnopenedSilverSuitcases.Value);
+			Assert.Equal(0, player.UnopenedDiamondSuitcases.Value);
+			Assert.Equal(blueprints + 75, Blueprints(player));
+			Assert.False(badge.gameObject.activeSelf);
+
 			game.Screen<SuitcaseInfoManager>().OpenNext();
 			Assert.Equal(Menu.SuitcaseInfo, game.Get<UIState>().MenuOpen.Value);
 		}
@@ -309,6 +325,15 @@ public class CollectionTests {
 			game.Frames(1);
 			Assert.False(ui.ShowingSequence.Value);
 			Assert.Equal(0, reveal.NewBuildingNode.transform.childCount);
+
+			// Every building a blueprint short of a structure level: the golden suitcase's reveals play in turn.
+			player.BuildingStates.ForEach(bs => bs.Level.Value = 4);
+			runner.StartOpeningBoughtGoldenSequence();
+			reveal.SequenceComplete();
+			game.Frames(1);
+			Assert.True(ui.ShowingSequence.Value);
+			Assert.True(reveal.gameObject.activeSelf);
+			Assert.Equal(1, reveal.NewBuildingNode.transform.childCount);
 		}
 	}
 

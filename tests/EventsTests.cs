@@ -131,15 +131,17 @@ public class EventsTests {
 			var lot = game.Get<GameService>().EconomyRunners[0];
 			var profit = lot.currentRoundProfit.Value;
 			WaitForAd(game);
+			Assert.Equal("2 h", popup.InActiveDuration.text);
+			Assert.Equal("Watch an ad to add 1 h, up to 4 h.", popup.TaxbreakExtendPopupDescriptionText.text);
 			popup.TryShowAd();
 			game.Seconds(0.2f);
-			Assert.Equal(60f, player.TaxbreakTimer.Value);
+			Assert.Equal(7200f, player.TaxbreakTimer.Value);
 			Assert.Equal(profit * 3, lot.currentRoundProfit.Value);
 			Assert.True(popup.TaxbreakActiveButton.activeSelf);
 			Assert.Equal("3X", popup.TaxbreakMultiplierText.text);
 			game.Seconds(2);
 			Assert.Equal(HudManager.formatSeconds(player.TaxbreakTimer.Value), popup.TaxbreakExtendPopupTimerText.text);
-			Assert.InRange(player.TaxbreakTimer.Value, 57f, 58f);
+			Assert.InRange(player.TaxbreakTimer.Value, 7197f, 7198f);
 		}
 	}
 
@@ -150,20 +152,20 @@ public class EventsTests {
 			var ads = game.Get<AdService>();
 			Action watch = () => ads.AdResults.Value = new AdWatched { result = AdService.V2PShowResult.Finished, network = AdNetwork.AppLovin, placement = AdPlacement.taxbreak };
 			watch();
-			Assert.Equal(60f, player.TaxbreakTimer.Value);
+			Assert.Equal(7200f, player.TaxbreakTimer.Value);
 			watch();
-			Assert.Equal(90f, player.TaxbreakTimer.Value);
+			Assert.Equal(10800f, player.TaxbreakTimer.Value);
 			watch();
 			watch();
-			Assert.Equal(120f, player.TaxbreakTimer.Value);
+			Assert.Equal(14400f, player.TaxbreakTimer.Value);
 			Assert.Equal(4, player.LifetimeTaxbreaks.Value);
 			SkipToNews(game, 30);
 			game.Get<NewsEventRunner>().Activate();
 			Assert.Equal(NewsEventType.TopUpDeliveries, game.Get<NewsEventRunner>().ActiveNewsEvent.Value.NewsType);
-			player.TaxbreakTimer.Value = 100;
+			player.TaxbreakTimer.Value = 25200;
 			watch();
 			watch();
-			Assert.Equal(160f, player.TaxbreakTimer.Value);
+			Assert.Equal(28800f, player.TaxbreakTimer.Value);
 		}
 	}
 
@@ -298,6 +300,10 @@ public class EventsTests {
 	public void TappableElementSpawnsAndATapGrantsAWeightedRewardThatFliesToTheHud() {
 		using (var game = new GameFixture()) {
 			var spawnPoint = UfoSpawnPoint(game);
+			spawnPoint.transform.position = new Vector3(300, 0, 0);
+			var hud = game.Hud();
+			var slerps = new[] { Field<SlerpManager>(hud, "GemSlerp"), game.Slerp() };
+			Set(hud, "CoinSlerp", slerps[1]);
 			game.Seconds(40);
 			Assert.True(spawnPoint.transform.childCount > 0);
 			var element = spawnPoint.transform.GetChild(0).gameObject;
@@ -312,6 +318,12 @@ public class EventsTests {
 			var player = game.Get<PlayerData>();
 			Assert.Equal(reward.After, reward.Reward.Type == RewardType.addToGems ? (BigDouble)player.Gems.Value : player.Money.Value);
 			Assert.True(reward.After > reward.Before);
+			Assert.False(element.activeSelf);
+			game.Frames(10);
+			var particles = slerps.SelectMany(sm => sm.Pool.GetComponentsInChildren<SlerpParticle>(true)).ToList();
+			Assert.NotEmpty(particles);
+			Assert.All(particles, p => Assert.Equal(spawnPoint.transform.position, Field<Vector3>(p, "from")));
+			game.Seconds(1);
 			Assert.True(element == null);
 		}
 	}

@@ -29,7 +29,7 @@ public class HudTests {
 			game.Get<IAPService>().BuyIAP(IAPService.Items["com.selnevan.city.gems1"], "shop");
 			Assert.Equal(Menu.BlockingPopUp, ui.MenuOpen.Value);
 			game.Seconds(1);
-			Assert.Equal(Menu.None, ui.MenuOpen.Value);
+			Assert.Equal(Menu.GemPurchaseThankYouPopup, ui.MenuOpen.Value);
 			Assert.Equal(gems + 100, player.Gems.Value);
 			Assert.Equal(new BigDouble(gems + 100).ToString(2), Field<RollingTextManager>(hud, "GemText").Target.text);
 			Assert.Equal(1, hud.NotificationBannerPoolTransform.childCount);

@@ -265,9 +265,12 @@ public class SocialTests {
 			game.Get<GameSettings>().GiftSendCooldown = 3600;
 			game.Get<FacebookService>().Login("test");
 			game.Frames(1);
+			var notes = new List<string>();
+			UniRx.Observable.Subscribe(game.Get<UIState>().Notifications, notes.Add);
 			mailbox.SendGiftAllFriends();
 			game.Frames(1);
 			Assert.Equal(new[] { "100002", "100003" }, FB.SentRequests.Single().To);
+			Assert.Contains("You sent a free gift!", notes);
 			Assert.Empty(gifting.SendItems);
 			Assert.Equal(2, player.LifeTimeGiftsSent);
 			Resume(game, TimeSpan.FromMinutes(10));
@@ -357,6 +360,12 @@ public class SocialTests {
 			Assert.Contains("DaysSinceLastSession=1,", session);
 			Assert.Contains("HoursSinceLastSession=36,", session);
 			Assert.Contains("Session_Number=2", session);
+
+			GameFixture again = null;
+			events = Events(() => again = game.Restart());
+			using (again) {
+				Assert.Contains("Session_Number=3", events.Single(e => e.StartsWith("[Firebase] LogEvent Session_Started ")));
+			}
 		}
 	}
 }

@@ -165,6 +165,16 @@ public class StoreTests {
 			Assert.Equal("7m 54s ", timer.text);
 			Assert.Equal(Menu.BundlePopup, game.Get<UIState>().MenuOpen.Value);
 			Assert.True(player.IAPBundleHasBeenShown.Value);
+
+			// Bought, the starter bundle is owned and the next offer is another bundle.
+			var owned = game.Screen<IAPBundleSetActive>(s => Set(s, "m_bundleID", Bundle1));
+			FakeStore.MarkNextPurchasePaid(Bundle1);
+			game.Get<IAPService>().BuyIAP(IAPService.Items[Bundle1], "bundle");
+			game.Frames(2);
+			Assert.True(owned.gameObject.activeSelf);
+			player.BuildingsErected.Value = 3;
+			Assert.NotEqual(Bundle1, player.NextIAPBundleID.Value);
+			Assert.StartsWith("com.selnevan.city.bundle", player.NextIAPBundleID.Value);
 		}
 	}
 
