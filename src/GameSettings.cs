@@ -49,7 +49,7 @@ public class GameSettings : BaseSettings {
 	// Tax breaks
 	public float TaxbreakBonusX = 3f;
 	public float TaxbreakDuration = 7200f;
-	public float TaxbreakExtendTime = 3600f;
+	public float TaxbreakExtendTime = 7200f;
 	public float TaxbreakMaxDuration = 14400f;
 	public float NewsEventTaxbreakMaxDuration = 28800f;
 

@@ -136,7 +136,7 @@ public class EventsTests {
 			var profit = lot.currentRoundProfit.Value;
 			WaitForAd(game);
 			Assert.Equal("2 h", popup.InActiveDuration.text);
-			Assert.Equal("Watch an ad to add 1 h, up to 4 h.", popup.TaxbreakExtendPopupDescriptionText.text);
+			Assert.Equal("Watch an ad to add 2 h, up to 4 h.", popup.TaxbreakExtendPopupDescriptionText.text);
 			popup.TryShowAd();
 			game.Seconds(0.2f);
 			Assert.Equal(7200f, player.TaxbreakTimer.Value);
@@ -158,11 +158,9 @@ public class EventsTests {
 			watch();
 			Assert.Equal(7200f, player.TaxbreakTimer.Value);
 			watch();
-			Assert.Equal(10800f, player.TaxbreakTimer.Value);
-			watch();
 			watch();
 			Assert.Equal(14400f, player.TaxbreakTimer.Value);
-			Assert.Equal(4, player.LifetimeTaxbreaks.Value);
+			Assert.Equal(3, player.LifetimeTaxbreaks.Value);
 			SkipToNews(game, 30);
 			game.Get<NewsEventRunner>().Activate();
 			Assert.Equal(NewsEventType.TopUpDeliveries, game.Get<NewsEventRunner>().ActiveNewsEvent.Value.NewsType);
