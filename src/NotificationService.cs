@@ -25,8 +25,8 @@ public class NotificationService : IInitializable
 
 	public void Initialize()
 	{
-		// Going to the background schedules one reminder per timing; coming back cancels them.
-		Observable.EveryApplicationPause().Subscribe(paused => {
+		// Going to the background schedules one reminder per timing; the start and coming back cancel them.
+		Observable.EveryApplicationPause().StartWith(false).Subscribe(paused => {
 			if (paused)
 				SetLocalNotifications(m_messageTimings.Select((seconds, i) => new Message(TimeSpan.FromSeconds(seconds), localization.Text("CODE.Notification.Reminder" + i + ".Text"))).ToList());
 			else

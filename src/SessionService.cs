@@ -35,10 +35,11 @@ public class SessionService {
 			if (paused) {
 				data.TicksPlayed += now - playingSince;
 				pausedAt = now;
-			} else if (now - pausedAt >= NEW_SESSION_AFTER_TICKS) {
-				startSession();
 			}
 			playingSince = now;
+			if (!paused && now - pausedAt >= NEW_SESSION_AFTER_TICKS) {
+				startSession();
+			}
 		}).AddTo(root);
 	}
 

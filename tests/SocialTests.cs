@@ -312,6 +312,7 @@ public class SocialTests {
 			Assert.Equal("Your city misses you.", AndroidNotifications.Scheduled[1].Body);
 			PlayerLoop.Pause(false);
 			Assert.Empty(AndroidNotifications.Scheduled);
+			using (game.Restart()) Assert.Empty(AndroidNotifications.Scheduled);
 		}
 	}
 
@@ -389,6 +390,8 @@ public class SocialTests {
 			Assert.Contains("DaysSinceLastSession=1,", session);
 			Assert.Contains("HoursSinceLastSession=36,", session);
 			Assert.Contains("Session_Number=2", session);
+			Assert.Contains("Minutes_In_Lifetime=0,", session);
+			Assert.Contains("Minutes_In_Lifetime=0,", events.Single(e => e.StartsWith("[Firebase] LogEvent Day_Retained ")));
 
 			GameFixture again = null;
 			events = Events(() => again = game.Restart());
