@@ -73,7 +73,7 @@ public class CarnivalManager : MonoBehaviour
             .Subscribe(t => { TapSlider.maxValue = t; })
             .AddTo(this);
 
-        carnivalRunner.GemsClaimed.SubscribeToText(GemsCollected);
+        carnivalRunner.GemsClaimed.SubscribeToText(GemsCollected).AddTo(this);
 
         // Each new booster list rebuilds every milestone marker from scratch.
         carnivalRunner.CarnivalBoosters

@@ -173,7 +173,7 @@ public class FacebookManager : MonoBehaviour
 		if (player.FBPlayers.ContainsKey(id))
 		{
 			// Car 0 uses the first texture slot and every other index uses the second.
-			LoadProfilePictureForID(id, im, carIndex == 0 ? m_profilePicTex1 : m_profilePicTex2);
+			LoadProfilePictureForID(id, im, carIndex == 0 ? m_profilePicTex1 : m_profilePicTex2, carIndex);
 		}
 	}
 
@@ -197,21 +197,23 @@ public class FacebookManager : MonoBehaviour
 		return m_currentSocialCarIDs[carIndex];
 	}
 
-	void LoadProfilePictureForID(string id, Image im, Texture2D tex)
+	void LoadProfilePictureForID(string id, Image im, Texture2D tex, int carIndex)
 	{
 		if (tex != null) 
 		{
-			DestroyTextureAndLoadNextFrame(id, im, tex);
+			DestroyTextureAndLoadNextFrame(id, im, tex, carIndex);
 		}
 		else 
 		{
-			LoadProfilePicture(id, im, tex);
+			LoadProfilePicture(id, im, carIndex);
 		}
 	}
 
-	private void LoadProfilePicture(string id, Image im, Texture2D tex)
+	private void LoadProfilePicture(string id, Image im, int carIndex)
 	{
-		tex = SaveLoad.LoadPNGAsTexture2D(id + ".png", 120, 120);
+		var tex = SaveLoad.LoadPNGAsTexture2D(id + ".png", 120, 120);
+		// The car's slot keeps the texture, so the next picture for the car destroys it.
+		if (carIndex == 0) m_profilePicTex1 = tex; else m_profilePicTex2 = tex;
 		// Only an exact 120x120 image becomes a sprite; anything else leaves the old sprite.
 		if (tex != null && tex.height == 120 && tex.width == 120)
 		{
@@ -219,7 +221,7 @@ public class FacebookManager : MonoBehaviour
 		}
 	}
 
-	private void DestroyTextureAndLoadNextFrame(string id, Image im, Texture2D tex)
+	private void DestroyTextureAndLoadNextFrame(string id, Image im, Texture2D tex, int carIndex)
 	{
 		// The old texture is destroyed first, and the reload waits one frame.
 		Destroy (tex);
@@ -227,7 +229,7 @@ public class FacebookManager : MonoBehaviour
 		Observable.NextFrame()
 			.Subscribe(_ => 
 			{
-				LoadProfilePicture(id, im, tex);
+				LoadProfilePicture(id, im, carIndex);
 			}).AddTo(this);
 	}
 }

@@ -6,13 +6,15 @@ using UniRx;
 public class FloatingText : MonoBehaviour {
 
 	public Text target;
+	IDisposable hideTimer;
 	
 	public void FloatText(string text)
 	{
 		target.text = text;
 
-		// Each call starts its own two-second timer, so an earlier timer can hide a newer message.
-		Observable.Timer (TimeSpan.FromSeconds (2))
+		// Each call restarts the two-second timer, so an earlier timer never hides a newer message.
+		if (hideTimer != null) hideTimer.Dispose();
+		hideTimer = Observable.Timer (TimeSpan.FromSeconds (2))
 			.Subscribe(_ => {
 				gameObject.SetActive(false);
 			}).AddTo(this);

@@ -140,12 +140,11 @@ public class GameAnalytics : IInitializable
         // them.
         this.Ads.CurrentProviders.Delay(TimeSpan.FromSeconds(10)).Select(a => this.Ads.toAdStatusParameters(a)).Select(addAdsInSession).Subscribe(dict => analytics.trackEvent("Ad_Status", dict)).AddTo(this.root);
 
-        // Only growth past one item is reported, and the newest id is read at index count - 1. For
-        // example, when the count goes from 2 to 3, UnlockedAchievementIDs[2] is sent. A first
-        // unlock that takes the count to 1 is never tracked.
+        // Only growth is reported, and the newest id is read at index count - 1. For example, when
+        // the count goes from 2 to 3, UnlockedAchievementIDs[2] is sent.
         game.Player.UnlockedAchievementIDs
            .ObserveCountChanged()
-           .Where(count => count > 1)
+           .Where(count => count > 0)
            .Select(count => game.Player.UnlockedAchievementIDs[count - 1])
            .Subscribe(id => analytics.trackEvent("Achievement_Unlocked", new Dictionary<string, string>
            {
@@ -309,7 +308,8 @@ public class GameAnalytics : IInitializable
         subscribeToUserProperty("Online", connectivity.InternetConnectionAvailable);
         subscribeToUserProperty("Review_State", player.ReviewState);
         subscribeToUserProperty("Sound", player.SoundsOn);
-        subscribeToUserProperty("Email", player.Email);
+        // Only whether an email address is stored is sent, never the address itself.
+        subscribeToUserProperty("Email", player.Email.Select(email => !string.IsNullOrEmpty(email)));
         FirebaseAnalytics.SetUserProperty("Segments", string.Join(",", this.settings.Segments.ToArray()));
     }
 }

@@ -457,9 +457,9 @@ public class GiftingService : IInitializable
 
     /// <summary>
     /// Draws one entry from the weighted table. Draws that land on a suitcase reward are retried,
-    /// up to 200 times. After that, it returns the entry with the highest weight; on a tie the
-    /// earliest one wins, because the comparison is strictly greater. The table must hold at least
-    /// one entry, or Last() throws.
+    /// up to 200 times. After that, it returns the non-suitcase entry with the highest weight; on a
+    /// tie the earliest one wins, because the comparison is strictly greater. The table must hold
+    /// at least one entry, or Last() throws.
     /// </summary>
     public GiftData RandomizeGift(int triedTimes=0)
     {
@@ -488,7 +488,7 @@ public class GiftingService : IInitializable
 
                 for(int i = 0; i < m_giftDatas.Count; i++)
                 {
-                    if(m_giftDatas[i].weight > maxWeight)
+                    if(m_giftDatas[i].weight > maxWeight && !m_giftDatas[i].reward.isSuitcaseReward())
                     {
                         nonSuitCaseData = m_giftDatas[i];
                         maxWeight = nonSuitCaseData.weight;

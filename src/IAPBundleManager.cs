@@ -103,9 +103,9 @@ public class IAPBundleManager : MonoBehaviour
 
 	protected void OnEnable()
 	{
-		BundleRunner.OfferTimeLeft.Select(ticks => HudManager.formatSeconds((float)TimeSpan.FromTicks(ticks).TotalSeconds)).SubscribeToText(m_timer).AddTo(this);
+		BundleRunner.OfferTimeLeft.Select(ticks => HudManager.formatSeconds((float)TimeSpan.FromTicks(ticks).TotalSeconds)).TakeUntilDisable(this).SubscribeToText(m_timer).AddTo(this);
 
-		BundleRunner.CurrentOffer.CombineLatest(IAPs.ProductDataFetched, (item, fetched) => item).Where(item => item != null).Subscribe(item =>
+		BundleRunner.CurrentOffer.CombineLatest(IAPs.ProductDataFetched, (item, fetched) => item).Where(item => item != null).TakeUntilDisable(this).Subscribe(item =>
 			SetupOffer(item)).AddTo(this);
 	}
 

@@ -246,7 +246,7 @@ public class LotEconomyRunner {
 	{
 		var exp = Mathf.Log( e.constructCostMultiplier, 10);
 		var init = money/e.constructInitialCost;
-		var numerator = init.exponent * Mathf.Log((float)init.numerator, 10);
+		var numerator = init.exponent + Mathf.Log((float)init.numerator, 10);
 
 		return (long)(numerator/exp);
 	}
@@ -254,7 +254,7 @@ public class LotEconomyRunner {
 	{
 		var exp = Mathf.Log( e.powerCostMultiplier, 10);
 		var init = money/e.powerInitialCost;
-		var numerator = init.exponent * Mathf.Log((float)init.numerator, 10);
+		var numerator = init.exponent + Mathf.Log((float)init.numerator, 10);
 
 		return (long)(numerator/exp);
 	}

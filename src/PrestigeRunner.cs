@@ -120,13 +120,13 @@ public class PrestigeRunner {
 		var moneyToSpend = playerData.PrestigeMoney.Value;
 		var characterCount = UnlockedCharacters.Value;
 		BigDouble cost;
-		while (characterCount < AvailableSlots.Value && moneyToSpend >= (cost = economies.CharacterUnlockCosts[characterCount])) {
+		while (characterCount < AvailableSlots.Value && moneyToSpend >= (cost = economies.CharacterUnlockCosts[Math.Min(characterCount, economies.CharacterUnlockCosts.Count - 1)])) {
 			moneyToSpend -= cost;
 			characterCount++;
 		}
 		var requiredMoneyToUnlockNext = characterCount >= AvailableSlots.Value
 			? BigDouble.PositiveInfinity
-			: economies.CharacterUnlockCosts[characterCount];
+			: economies.CharacterUnlockCosts[Math.Min(characterCount, economies.CharacterUnlockCosts.Count - 1)];
 		var cheapestUpgradeMoney = playerData.CharacterStates
 			.Where(cs => cs.Level.Value > 0)
 			.Select(cs =>
@@ -208,8 +208,8 @@ public class PrestigeRunner {
 		playerData.SubPrestigeIndex.Value = (playerData.SubPrestigeIndex.Value  + 1) % settings.NumPrestigeLocations;
 		if (playerData.SubPrestigeIndex.Value == 0) {
 			playerData.EpicPrestigeIndex.Value = (playerData.EpicPrestigeIndex.Value + 1) % settings.NumPrestigeThemes;
-			// Themes found is capped at NumPrestigeLocations - 1.
-			playerData.EpicThemesFound.Value = Mathf.Min(playerData.EpicThemesFound.Value + 1, settings.NumPrestigeLocations - 1);
+			// Themes found is capped at NumPrestigeThemes - 1.
+			playerData.EpicThemesFound.Value = Mathf.Min(playerData.EpicThemesFound.Value + 1, settings.NumPrestigeThemes - 1);
 			if (playerData.EpicPrestigeIndex.Value == 0) {
 				playerData.WorldPrestigeCounter.Value += 1;
 			}

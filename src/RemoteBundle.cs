@@ -51,8 +51,10 @@ public class RemoteBundle
 
     private bool isValid(AssetBundle ab)
     {
-        // An empty requiredAssets list accepts any bundle.
-        return data.requiredAssets.All(ab.Contains);
+        // An empty requiredAssets list accepts any bundle; a rejected bundle is unloaded.
+        var valid = data.requiredAssets.All(ab.Contains);
+        if (!valid) ab.Unload(true);
+        return valid;
     }
 
     public static string GetPlatformName()

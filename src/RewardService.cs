@@ -78,9 +78,11 @@ public class RewardService
     }
 
     public RewardGiven AddResourceReward(Reward reward, IncomeType incomeType) {
-        // The reactive amount is read once at grant time, so later changes in progress do not
-        // change this grant.
-        var amount = RewardAmount(reward, incomeType).Value;
+        // The reactive amount is read once at grant time and then released, so later changes in
+        // progress do not change this grant.
+        var rewardAmount = RewardAmount(reward, incomeType);
+        var amount = rewardAmount.Value;
+        rewardAmount.Dispose();
         switch(reward.Type) {
             case RewardType.addToGems:
                 return AddResourceReward(reward, () => playerData.Gems.Value.ToBigDouble(), () => gameService.AddFundsGems(amount.ToInt(), incomeType.ToString()));

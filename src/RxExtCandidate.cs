@@ -5,7 +5,7 @@ public static class RxExtCandidate
 {
   public static IObservable<T> DelayAllButFirst<T>(this IObservable<T> source, TimeSpan span)
   {
-    // Subscribes to source twice; the first item is never delayed, later ones by span.
-    return source.Take(1).Concat(source.Skip(1).Delay(span));
+    // Subscribes to source once; the first item is never delayed, later ones by span.
+    return source.Select((item, index) => index == 0 ? Observable.Return(item) : Observable.Return(item).Delay(span)).Merge();
   }
 }

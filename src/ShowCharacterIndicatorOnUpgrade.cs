@@ -21,7 +21,7 @@ public class ShowCharacterIndicatorOnUpgrade : MonoBehaviour
     var characterLevels = Characters.CharacterBoosters.Select(chboost => CharacterIndicatorRunner.CharacterStateLevelObservable(chboost.Character)).ToList();
     // ThrottleFrame(1) collapses several level changes in the same frame into one recompute.
     var on = Observable.Merge(characterLevels).ThrottleFrame(1);
-    var availableCharacters = on.Select(_ => CreateCharactersList(Characters.CharacterBoosters, IsCharacterForUpgradePrice)).ToReadOnlyReactiveProperty();
+    var availableCharacters = on.Select(_ => CreateCharactersList(Characters.CharacterBoosters, IsCharacterForUpgradePrice)).ToReadOnlyReactiveProperty().AddTo(this);
     // Skip(1) ignores the current value on subscribe, so only real upgrades count; at most one
     // indicator per 3 seconds.
     Player.CoinUpgrades.Skip(1).ThrottleFirst(TimeSpan.FromSeconds(3)).Select(_ => {

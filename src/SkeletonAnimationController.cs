@@ -99,6 +99,7 @@ public class SkeletonAnimationController : MonoBehaviour
 	public void OnValidate()
 	{
 		var skeletonAnimation = GetComponent<SkeletonAnimation>( );
+		if ( skeletonAnimation.skeletonDataAsset == null ) return;
 		var skeletonData = skeletonAnimation.skeletonDataAsset.GetSkeletonData( true );
 		var animationClips = skeletonData.Animations.Select( a => a.name ).ToSet( );
 

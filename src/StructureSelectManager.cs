@@ -37,7 +37,6 @@ public class StructureSelectManager : LotSpecificManager
 			uiState.BuildingToBeReplaced.SetValueAndForceNotify(myState);
 			uiState.MenuOpen.Value = Menu.ReplaceStructures;
 		}).AddTo(this);
-		// Not added to this component's lifetime, unlike the other subscriptions.
-		info.MaxLove.Select(love=>love.ToString(2)).SubscribeToText(MaximumLove);
+		info.MaxLove.Select(love=>love.ToString(2)).SubscribeToText(MaximumLove).AddTo(this);
 	}
 }

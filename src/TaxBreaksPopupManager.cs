@@ -26,10 +26,10 @@ public class TaxBreaksPopupManager : MonoBehaviour {
   [Inject]
   void Init() {
     taxbreakRunner.TaxbreakProfitMultiplierText
-      .SubscribeToText(InActiveMultiplier);
+      .SubscribeToText(InActiveMultiplier).AddTo(this);
 
     taxbreakRunner.TaxbreakProfitMultiplierText
-      .SubscribeToText(TaxbreakMultiplierText);
+      .SubscribeToText(TaxbreakMultiplierText).AddTo(this);
 
     // Duration is set once at init in hours; a later settings change does not update it.
     InActiveDuration.text = localization.Text("taxbreaks.duration.short", TaxBreaksWorldManager.hours(gameSettings.TaxbreakDuration));

@@ -67,7 +67,7 @@ public class TaxbreakRunner {
 
     // Multiplier is 1 while off; while on it is TaxbreakBonusX times the durable multiplier, e.g.
     // 2 × 1.5 = 3.
-    TaxbreakProfitMultiplier = TaxbreakEventOn.Select(eventOn => !eventOn ? 1f : gameSettings.TaxbreakBonusX * playerData.DurableTaxbreakMultiplier.Value).ToReactiveProperty();
+    TaxbreakProfitMultiplier = TaxbreakEventOn.CombineLatest(playerData.DurableTaxbreakMultiplier, (eventOn, durable) => !eventOn ? 1f : gameSettings.TaxbreakBonusX * durable).ToReactiveProperty();
     TaxbreakProfitMultiplierText = playerData.DurableTaxbreakMultiplier.Select(durable => (durable * gameSettings.TaxbreakBonusX).ToString() + "X").ToReactiveProperty();
     TimerText = playerData.TaxbreakTimer.Select(HudManager.formatSeconds).DistinctUntilChanged();
 

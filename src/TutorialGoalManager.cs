@@ -87,7 +87,7 @@ public class TutorialGoalManager : MonoBehaviour
 			    text = m_localizationService.Text (data.GoalText, BigString.ToString(data.Requirement.Amount, 2));
 			    break;
 		    case PlayerGoalTaskType.Taxbreaks:
-			    text = m_localizationService.Text(data.GoalText, System.TimeSpan.FromSeconds(m_gameSettings.TaxbreakDuration).Hours);
+			    text = m_localizationService.Text(data.GoalText, System.TimeSpan.FromSeconds(m_gameSettings.TaxbreakDuration).TotalHours);
 			    break;
 		    default:
 				text = m_localizationService.Text(data.GoalText);

@@ -36,6 +36,7 @@ public class ZaltatiaHelicopterManager : MonoBehaviour
             .DistinctUntilChanged()
             .Where(i => i == 1);
         trafficTick
+            .Where(_ => playerData.ZaltatiaPlayers.Count > 0)
             .Select(_ => random.Next(0, playerData.ZaltatiaPlayers.Count))
             .Select(i => playerData.ZaltatiaPlayers[i])
             .Select(p => (int)p - 1)

@@ -72,7 +72,7 @@ public class SocialTests {
 
 	static List<string> Events(Action act) {
 		var log = new List<string>();
-		Application.LogCallback onLog = (text, stack, type) => { if (text.StartsWith("[Firebase] LogEvent ")) log.Add(text); };
+		Application.LogCallback onLog = (text, stack, type) => { if (text.StartsWith("[Firebase] ")) log.Add(text); };
 		Application.logMessageReceived += onLog;
 		try { act(); } finally { Application.logMessageReceived -= onLog; }
 		return log;
@@ -196,6 +196,8 @@ public class SocialTests {
 			Assert.Equal(Menu.MailboxPopup, game.Get<UIState>().MenuOpen.Value);
 			Assert.True(facebook.SocialCar1.activeSelf);
 			Assert.NotNull(pictures[0].sprite);
+			var firstTexture = GameFixture.Field<Texture2D>(facebook, "m_profilePicTex1");
+			Assert.True(firstTexture != null);
 			game.Frames(150);
 			Assert.True(facebook.SocialCar2.activeSelf);
 			Assert.NotNull(pictures[1].sprite);
@@ -206,6 +208,11 @@ public class SocialTests {
 			Assert.True(facebook.FacebookLoginButton.activeSelf);
 			Assert.Equal(profit, lot.currentRoundProfit.Value.ToDouble(), 4);
 			Assert.False(facebook.SocialCar1.activeSelf);
+			// Shown again, the car's picture replaces and destroys the old texture.
+			facebook.Login();
+			game.Frames(7);
+			Assert.True(firstTexture == null);
+			Assert.True(GameFixture.Field<Texture2D>(facebook, "m_profilePicTex1") != null);
 		}
 	}
 
@@ -393,10 +400,13 @@ public class SocialTests {
 			Assert.Contains("Minutes_In_Lifetime=0,", session);
 			Assert.Contains("Minutes_In_Lifetime=0,", events.Single(e => e.StartsWith("[Firebase] LogEvent Day_Retained ")));
 
+			game.Get<PlayerData>().Email.Value = "player@example.com";
 			GameFixture again = null;
 			events = Events(() => again = game.Restart());
 			using (again) {
 				Assert.Contains("Session_Number=3", events.Single(e => e.StartsWith("[Firebase] LogEvent Session_Started ")));
+				Assert.Contains("[Firebase] SetUserProperty Email=True", events);
+				Assert.DoesNotContain(events, e => e.Contains("player@example.com"));
 			}
 		}
 	}

@@ -158,6 +158,12 @@ public class StoreTests {
 			Assert.True(oldPrice.gameObject.activeSelf);
 			Assert.Equal("$99.99", oldPrice.text);
 			Assert.Equal("-90%", texts["m_bundleSave"].text);
+			// A closed panel leaves the offer alone and builds it once it opens again.
+			screen.gameObject.SetActive(false);
+			player.NextIAPBundleID.Value = Bundle3;
+			Assert.Equal("Legendary Bundle", texts["m_bundleName"].text);
+			screen.gameObject.SetActive(true);
+			Assert.Equal("Better carnival rewards for good", texts["m_bundleDesc"].text);
 		}
 	}
 

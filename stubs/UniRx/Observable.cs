@@ -122,6 +122,9 @@ namespace UniRx
 
 		public static IObservable<T> TakeUntilDestroy<T>(this IObservable<T> source, UnityEngine.Component target) { return source.TakeUntilDestroy(target.gameObject); }
 
+		// Ends (completes) when the component's GameObject is disabled.
+		public static IObservable<T> TakeUntilDisable<T>(this IObservable<T> source, UnityEngine.Component target) { return Rx.TakeUntil(source, Triggers.ObservableTriggerExtensions.OnDisableAsObservable(target.gameObject)); }
+
 		public static IObservable<bool> EveryApplicationPause() { return Rx.Create<bool>(o => FrameLoop.OnPause(o.OnNext)); }
 
 		// Everything runs on the frame-loop thread already.
@@ -140,6 +143,8 @@ namespace UniRx
 		public static IObservable<T> AsObservable<T>(this IObservable<T> source) { return Rx.AsObservable(source); }
 
 		public static IObservable<TR> Select<T, TR>(this IObservable<T> source, Func<T, TR> selector) { return Rx.Select(source, selector); }
+
+		public static IObservable<TR> Select<T, TR>(this IObservable<T> source, Func<T, int, TR> selector) { return Rx.Select(source, selector); }
 
 		public static IObservable<T> Where<T>(this IObservable<T> source, Func<T, bool> predicate) { return Rx.Where(source, predicate); }
 

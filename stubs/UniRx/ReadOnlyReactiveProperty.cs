@@ -5,9 +5,11 @@ using System.Collections.Generic;
 namespace UniRx
 {
 	// Subscribes to its source at once. Emits its value (if it has one) to each new subscriber, then what
-	// the source sends (equal values dropped unless sequential); passes on the source's end.
-	public class ReadOnlyReactiveProperty<T> : IObservable<T>
+	// the source sends (equal values dropped unless sequential); passes on the source's end. Dispose
+	// leaves the source.
+	public class ReadOnlyReactiveProperty<T> : IObservable<T>, IDisposable
 	{
+		readonly IDisposable sourceSubscription;
 		T value;
 		bool hasValue;
 		readonly bool distinct;
@@ -16,7 +18,7 @@ namespace UniRx
 		public ReadOnlyReactiveProperty(IObservable<T> source, bool distinctUntilChanged = true)
 		{
 			distinct = distinctUntilChanged;
-			source.Subscribe(Set, subject.OnError, subject.OnCompleted);
+			sourceSubscription = source.Subscribe(Set, subject.OnError, subject.OnCompleted);
 		}
 
 		public ReadOnlyReactiveProperty(IObservable<T> source, T initialValue) : this(source.StartWith(initialValue)) { }
@@ -38,6 +40,8 @@ namespace UniRx
 			if (hasValue) observer.OnNext(value);
 			return subject.Subscribe(observer);
 		}
+
+		public void Dispose() { sourceSubscription.Dispose(); }
 
 		public override string ToString() { return value == null ? "(null)" : value.ToString(); }
 	}

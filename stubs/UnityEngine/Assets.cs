@@ -56,5 +56,7 @@ namespace UnityEngine
 		}
 
 		public bool Contains(string name) { return m_Names.Contains(name, StringComparer.OrdinalIgnoreCase); }
+
+		public void Unload(bool unloadAllLoadedObjects) { Object.DestroyImmediate(this); }
 	}
 }
